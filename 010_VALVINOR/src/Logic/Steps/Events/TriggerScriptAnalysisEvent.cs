@@ -1,0 +1,6 @@
+namespace VALVINOR.Logic.Steps.Events;
+
+/// <summary>
+/// Вызвать анализ скрипта.
+/// </summary>
+public record TriggerScriptAnalysisEvent;
