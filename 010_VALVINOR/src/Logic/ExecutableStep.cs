@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Diagnostics;
+using Activity = VALVINOR.Core.Activity;
 using System.Linq;
 using System.Runtime.Serialization;
 using VALVINOR.BaseActivities;

@@ -7,7 +7,6 @@ using System.Linq;
 using System.Runtime.Serialization;
 using System.Text;
 using VALVINOR.Core;
-using VALVINOR.Core.Activity;
 
 [DataContract]
 public class Variable : PropertyChangedCatcher, IDisposable, IScriptVariable

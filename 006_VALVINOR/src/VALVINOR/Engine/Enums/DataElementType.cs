@@ -1,0 +1,11 @@
+namespace VALVINOR.Engine.Enums
+{
+    /// <summary>
+    /// Вид элемента данных контекста
+    /// </summary>
+    public enum DataElementType
+    {
+        Variable,
+        Parameter
+    }
+}

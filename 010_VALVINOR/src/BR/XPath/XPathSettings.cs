@@ -1,0 +1,8 @@
+namespace BR.XPath;
+
+/// <summary>
+/// Element selector settings of a step property (see StepPropertyValue.XPathSettings).
+/// </summary>
+public class XPathSettings
+{
+}
