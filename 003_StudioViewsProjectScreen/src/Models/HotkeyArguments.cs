@@ -1,0 +1,19 @@
+using Avalonia.Input;
+
+namespace Studio.Models;
+
+/// <summary>
+/// A key combination: the key and the modifiers held with it, e.g. Ctrl+Shift+F5.
+/// </summary>
+public class HotkeyArguments
+{
+    public Key Key { get; set; }
+
+    public KeyModifiers Modifiers { get; set; }
+
+    public override string ToString()
+    {
+        var gesture = new KeyGesture(Key, Modifiers);
+        return gesture.ToString();
+    }
+}
