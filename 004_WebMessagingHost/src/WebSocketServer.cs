@@ -81,7 +81,11 @@ public class WebSocketServer : IWebSocketServer
 
     public void StopServer()
     {
-        _listener.Stop();
+        // A listener that failed to start is closed already
+        if (_listener.IsListening)
+        {
+            _listener.Stop();
+        }
     }
 
     private async Task HandleConnectionAsync(HttpListenerContext context)
