@@ -220,7 +220,7 @@ public partial class NugetManagerView : ReactiveWindow<NugetManagerViewModel>
         {
             var result = await MessageBoxes.ShowAsync(this.GetWindow(),
                 UIElements.DependencyManager_Dependency_AlreadyInstall_Message,
-                UIElements.DependencyManager_Dependency_AlreadyInstall_Title, ButtonEnum.YesNo, Icon.Success);
+                UIElements.DependencyManager_Dependency_AlreadyInstall_Title, ButtonEnum.YesNo, MsBox.Avalonia.Enums.Icon.Success);
             context.SetOutput(result == ButtonResult.Yes);
         }, RxApp.MainThreadScheduler);
     }
@@ -251,7 +251,7 @@ public partial class NugetManagerView : ReactiveWindow<NugetManagerViewModel>
     {
         return Observable.StartAsync(async () =>
         {
-            await MessageBoxes.ShowAsync(this, context.Input.Message, context.Input.Title, ButtonEnum.Ok, Icon.Error);
+            await MessageBoxes.ShowAsync(this, context.Input.Message, context.Input.Title, ButtonEnum.Ok, MsBox.Avalonia.Enums.Icon.Error);
             context.SetOutput(Unit.Default);
         }, RxApp.MainThreadScheduler);
     }
