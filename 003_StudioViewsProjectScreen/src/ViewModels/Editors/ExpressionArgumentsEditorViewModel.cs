@@ -7,6 +7,7 @@ using System.Reactive;
 using VALVINOR.Core;
 using VALVINOR.Engine;
 using VALVINOR.Logic;
+using VALVINOR.Logic.Savers;
 
 namespace Studio.ViewModels.Editors;
 

@@ -1,6 +1,7 @@
 using System.IO;
 using VALVINOR.Engine;
 using VALVINOR.Logic;
+using VALVINOR.Logic.Savers;
 
 namespace Studio.ViewModels.ProjectScreen;
 

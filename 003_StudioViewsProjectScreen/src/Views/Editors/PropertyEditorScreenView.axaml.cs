@@ -18,8 +18,6 @@ public partial class PropertyEditorScreenView : ReactiveUserControl<PropertyEdit
             this.Bind(ViewModel, vm => vm.Expression, v => v.ExpressionBox.Text).DisposeWith(d);
             this.OneWayBind(ViewModel, vm => vm.IsXPathEditor, v => v.ExpressionBox.IsVisible, isXPath => !isXPath).DisposeWith(d);
             this.OneWayBind(ViewModel, vm => vm.IsXPathEditor, v => v.NodesView.IsVisible).DisposeWith(d);
-            this.OneWayBind(ViewModel, vm => vm.XPathSettings!.Nodes, v => v.NodesList.ItemsSource).DisposeWith(d);
-            this.OneWayBind(ViewModel, vm => vm.XPathSettings!.XPath, v => v.XPathText.Text).DisposeWith(d);
         });
     }
 }
