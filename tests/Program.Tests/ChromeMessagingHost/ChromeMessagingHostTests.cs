@@ -208,7 +208,7 @@ public sealed class ChromeMessagingHostTests : IDisposable
             File.WriteAllText(Path.Combine(Path.GetDirectoryName(exe)!, "appsettings.json"), "{\"TurnOffBrowserMonitoring\": true}");
         var browser = Start("python3", Path.Combine(RepoRoot, "stubs", "BrowserStandIn", "browser.py"), exe);
         var hostId = int.Parse(browser.StandardError.ReadLine()!.Split(' ')[2]);
-        using var host = Process.GetProcessById(hostId);
+        var host = Process.GetProcessById(hostId);
         _started.Add(host);
         Thread.Sleep(3000);
         Assert.False(host.HasExited);
