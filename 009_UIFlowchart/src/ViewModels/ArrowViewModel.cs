@@ -371,7 +371,7 @@ public sealed class ArrowViewModel : FlowchartItemViewModel
 
             var connectionChangedEventArgs = new ConnectionChangedEventArgs(connectionAction, endNodeForMelsatiaInvocation, EndArrowConnector);
 
-            _previousStartNode?.InvokeConnectionChangedByUser(connectionChangedEventArgs);
+            endNodeForMelsatiaInvocation?.InvokeConnectionChangedByUser(connectionChangedEventArgs);
         }
 
         // The baseline moves to the current ends after every drag.
