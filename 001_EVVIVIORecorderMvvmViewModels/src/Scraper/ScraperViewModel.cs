@@ -7,7 +7,7 @@ using System.Reactive.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using VALVINOR.Engine.Recorder;
-using BR.Recorder;
+using VALVINOR.Recorder;
 using BR.XPath;
 using Desktop.Core.Input;
 using EVVIVIO.Recorder.Mvvm.Localization;

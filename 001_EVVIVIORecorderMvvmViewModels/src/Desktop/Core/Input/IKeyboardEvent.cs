@@ -1,0 +1,8 @@
+using Desktop.Core.Keyboard;
+
+namespace Desktop.Core.Input;
+
+public interface IKeyboardEvent
+{
+    EmulatedKeyCode KeyCode { get; }
+}

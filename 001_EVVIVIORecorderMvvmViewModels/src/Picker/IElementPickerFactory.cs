@@ -1,0 +1,8 @@
+using VALVINOR.Recorder;
+
+namespace EVVIVIO.Recorder.Picker;
+
+public interface IElementPickerFactory
+{
+    IElementPicker Create(RecorderOrPickerMode mode);
+}
