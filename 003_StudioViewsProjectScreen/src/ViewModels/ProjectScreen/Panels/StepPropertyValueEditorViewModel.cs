@@ -211,5 +211,5 @@ public class StepPropertyValueEditorViewModel : ReactiveObject
         Refresh();
     }
 
-    private static string? DisplayText(StepPropertyValue value) => value.Expression ?? value.XPathSettings?.ToString() ?? value.Value?.ToString();
+    private static string? DisplayText(StepPropertyValue value) => value.Expression ?? value.XPathSettings?.XPath ?? value.Value?.ToString();
 }
