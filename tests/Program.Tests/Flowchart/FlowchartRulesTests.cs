@@ -40,7 +40,7 @@ public class FlowchartRulesTests
         var step = await flowchart.AddStepAsync(0, 0);
         var container = await flowchart.AddContainerAsync(300, 0, 200, 200);
         var target = await flowchart.AddStepAsync(0, 400);
-        await Connector(step, NodeSide.Bottom).ConnectAsync(target);
+        step.OutputConnectionsLimit = 0;
         await Connector(container, NodeSide.Bottom).ConnectAsync(target);
         var header = container.NodeConnectors.OfType<InternalContainerHeaderConnectorViewModel>().Single();
 
