@@ -1,8 +1,11 @@
+using System.Runtime.Serialization;
+
 namespace Images.Core;
 
 /// <summary>
 /// An image of a screen area: its size and its pixels, four bytes (BGRA) each, row by row.
 /// </summary>
+[DataContract]
 public class Picture
 {
     public Picture(int width, int height, byte[] pixels)
@@ -14,11 +17,14 @@ public class Picture
         Pixels = pixels;
     }
 
-    public int Width { get; }
+    [DataMember]
+    public int Width { get; private set; }
 
-    public int Height { get; }
+    [DataMember]
+    public int Height { get; private set; }
 
-    public byte[] Pixels { get; }
+    [DataMember]
+    public byte[] Pixels { get; private set; }
 
     public override string ToString() => $"{Width}x{Height}";
 }
