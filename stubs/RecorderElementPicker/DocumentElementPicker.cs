@@ -29,7 +29,7 @@ public sealed class DocumentElementPicker(string name, IXPathNavigable? document
         while (children.Count == 1 && Children(children[0]).Count > 0)
             children = Children(children[0]);
 
-        var rows = children.GroupBy(c => c.Name).MaxBy(g => g.Count())?.ToList();
+        var rows = children.GroupBy(c => c.LocalName).MaxBy(g => g.Count())?.ToList();
         if (rows is null)
             return Task.FromResult<IReadOnlyList<XPathSettings>>([structure]);
 
@@ -73,13 +73,13 @@ public sealed class DocumentElementPicker(string name, IXPathNavigable? document
             var attribute = current.Clone();
             if (attribute.MoveToFirstAttribute())
             {
-                do attributes.Add(new XPathAttribute(attribute.Name, attribute.Value));
+                do attributes.Add(new XPathAttribute(attribute.LocalName, attribute.Value));
                 while (attribute.MoveToNextAttribute());
             }
 
             var (position, count) = PositionOf(current);
             attributes.Add(new XPathAttribute(XPathAttribute.PositionName, position.ToString(), count > 1));
-            nodes.Insert(0, new XPathNode(current.Name, attributes));
+            nodes.Insert(0, new XPathNode(current.LocalName, attributes));
         }
         while (current.MoveToParent() && current.NodeType == XPathNodeType.Element);
 
@@ -92,12 +92,12 @@ public sealed class DocumentElementPicker(string name, IXPathNavigable? document
         var count = 1;
         var sibling = element.Clone();
         while (sibling.MoveToPrevious())
-            if (sibling.NodeType == XPathNodeType.Element && sibling.Name == element.Name)
+            if (sibling.NodeType == XPathNodeType.Element && sibling.LocalName == element.LocalName)
                 position++;
         count = position;
         sibling = element.Clone();
         while (sibling.MoveToNext())
-            if (sibling.NodeType == XPathNodeType.Element && sibling.Name == element.Name)
+            if (sibling.NodeType == XPathNodeType.Element && sibling.LocalName == element.LocalName)
                 count++;
         return (position, count);
     }
