@@ -6,9 +6,10 @@ namespace VALVINOR.Core
 {
     /// <summary>
     /// Base of the engine's observable objects. Marked as a data contract so that data-contract
-    /// types may derive from it; it has no data members itself.
+    /// types may derive from it; it has no data members itself. Its objects are serialized by
+    /// reference (steps refer to their parents), and derived contracts inherit that.
     /// </summary>
-    [DataContract]
+    [DataContract(IsReference = true)]
     public abstract class PropertyChangedCatcher : INotifyPropertyChanged
     {
         public event PropertyChangedEventHandler PropertyChanged;
