@@ -16,7 +16,7 @@ namespace Studio.Controls;
 public partial class PickRegionWindow : Window
 {
     private Point? _start;
-    private Rect? _selection;
+    private PixelRect? _selection;
 
     public PickRegionWindow()
     {
@@ -59,13 +59,7 @@ public partial class PickRegionWindow : Window
     /// </summary>
     public bool TryGetSelectedRegion(out PixelRect region)
     {
-        region = default;
-        if (_selection is not { Width: > 0, Height: > 0 } selection)
-            return false;
-
-        var topLeft = this.PointToScreen(selection.TopLeft);
-        var bottomRight = this.PointToScreen(selection.BottomRight);
-        region = new PixelRect(topLeft, bottomRight);
+        region = _selection ?? default;
         return region.Width > 0 && region.Height > 0;
     }
 
@@ -90,7 +84,9 @@ public partial class PickRegionWindow : Window
         if (_start is not { } start)
             return;
         _start = null;
-        _selection = new Rect(start, e.GetPosition(SelectionCanvas)).Normalize();
+        // Taken in screen pixels while the window is open: a closed window has no place on the screen.
+        var selection = new Rect(start, e.GetPosition(SelectionCanvas)).Normalize();
+        _selection = new PixelRect(SelectionCanvas.PointToScreen(selection.TopLeft), SelectionCanvas.PointToScreen(selection.BottomRight));
         Close(true);
     }
 

@@ -2,11 +2,13 @@ using Avalonia;
 using Avalonia.Controls;
 using Avalonia.ReactiveUI;
 using ReactiveUI;
+using Splat;
 using Studio.Interactions;
 using Studio.Localization;
 using Studio.ViewModels.ProjectScreen;
 using Studio.ViewModels.ProjectScreen.Panels;
 using System;
+using System.IO.Abstractions;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using VALVINOR.Logic;
@@ -24,6 +26,13 @@ public partial class StepPropertiesPanel : ReactiveUserControl<StepPropertiesPan
 
     public static readonly StyledProperty<string?> ScriptPathProperty =
         AvaloniaProperty.Register<StepPropertiesPanel, string?>(nameof(ScriptPath));
+
+    static StepPropertiesPanel()
+    {
+        // The training data editor reads files through the locator's file system.
+        if (!Locator.CurrentMutable.HasRegistration(typeof(IFileSystem)))
+            Locator.CurrentMutable.RegisterConstant<IFileSystem>(new FileSystem());
+    }
 
     public StepPropertiesPanel()
     {
