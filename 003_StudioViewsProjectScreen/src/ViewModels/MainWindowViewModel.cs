@@ -68,7 +68,7 @@ public class MainWindowViewModel : ReactiveObject
     private void LoadScript()
     {
         Script = new FileSaver(ScriptPath).ReadScript(out var exception);
-        Steps = Script?.Steps.ToList() ?? new List<AbstractStep>();
+        Steps = Script?.Logic.AllChilds.ToList() ?? new List<AbstractStep>();
         Status = exception?.Message ?? string.Format(UIElements.MainWindow_Activities, ActivityManager.Activities.Count);
     }
 }

@@ -249,7 +249,9 @@ public class NugetManagerViewModel : ReactiveObject
             skip, PageSize, NullLogger.Instance, token)).ToList();
         token.ThrowIfCancellationRequested();
         var installed = _packages.ReadPackagesConfig().Select(p => p.PackageIdentity.Id).ToHashSet(StringComparer.OrdinalIgnoreCase);
-        foreach (var metadata in results)
+        // A source need not keep one order between searches, so a package already listed is left out.
+        var listed = NugetManagerModels.Select(m => m.Identity.Id).ToHashSet(StringComparer.OrdinalIgnoreCase);
+        foreach (var metadata in results.Where(m => listed.Add(m.Identity.Id)))
             NugetManagerModels.Add(new NugetManagerModel(metadata, installed.Contains(metadata.Identity.Id)));
         _hasMorePages = results.Count == PageSize;
     }

@@ -1,11 +1,11 @@
 using System;
 using System.Reflection;
-using VALVINOR.Core;
 
 namespace Studio.ViewModels.ProjectScreen.Tools.DependencyManager;
 
 /// <summary>
-/// Makes the activity types of the project's installed packages known to the engine.
+/// Makes the activity types of the project's installed packages known to the engine: ActivityManager
+/// looks through every assembly loaded, so loading the packages' assemblies is enough.
 /// </summary>
 public static class PackageActivities
 {
@@ -15,7 +15,7 @@ public static class PackageActivities
         {
             try
             {
-                ActivityManager.LoadActivities(Assembly.LoadFrom(path));
+                Assembly.LoadFrom(path);
             }
             catch (Exception)
             {
