@@ -1,4 +1,4 @@
-using Evvivio.Activities.Resources;
+using DefaultImages = Evvivio.Activities.Resources.Images;
 using VALVINOR.Core;
 using VALVINOR.Engine.ControlActions;
 using VALVINOR.Engine.Enums;
@@ -42,7 +42,7 @@ public class ActivityTests
         Assert.Empty(activity.Childs);
         Assert.Null(activity.PathIndex);
         // The default image is a real (blank) PNG from Images.resx.
-        Assert.Equal(Images._default, activity.ImageData);
+        Assert.Equal(DefaultImages._default, activity.ImageData);
         Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, activity.ImageData.Take(4));
     }
 
