@@ -357,11 +357,14 @@ public abstract class AbstractStep : PropertyChangedCatcher, IDisposable
 	}
 
 	/// <summary>
-	/// After loading, each property value is joined again to its property, by name.
+	/// After loading, each property value is joined again to its property, by name. Collections
+	/// missing from the file are empty, as no constructor runs on load.
 	/// </summary>
 	[OnDeserialized]
 	private void OnAbstractStepDeserialized(StreamingContext context)
 	{
+		_childs ??= new ObservableCollection<AbstractStep>();
+		_propertyValues ??= new ObservableCollection<StepPropertyValue>();
 		foreach (StepPropertyValue value in PropertyValues)
 		{
 			value.Property ??= Properties.FirstOrDefault((Property x) => x.Name == value.PropertyName);
