@@ -23,7 +23,7 @@ public class CollectionsTests
         var clone = DataContractObjectCloner.Clone(collection);
 
         Assert.Same(collection[" step1"], collection[0]);
-        var snapshot = clone["Step1"];
+        var snapshot = clone["STEP1"];
         Assert.Equal(5, snapshot["Total"]);
         Assert.Equal("five", snapshot["total"]);
         Assert.Same(snapshot, clone[0]);

@@ -9,14 +9,14 @@ namespace VALVINOR.Collections;
 /// <inheritdoc/>
 [DataContract]
 [KnownType(typeof(ContextSnapshot))]
-public sealed class ContextSnapshotCollection : IContextSnapshotCollection
+public sealed partial class ContextSnapshotCollection : IContextSnapshotCollection
 {
     /// <summary>
     /// The static comparer below is already set when this initializer runs, since static fields are
     /// initialized before any instance exists.
     /// </summary>
     [DataMember]
-    private readonly Dictionary<string, IContextSnapshot> _dictionary = new(_defaultKeyComparer);
+    private Dictionary<string, IContextSnapshot> _dictionary = new(_defaultKeyComparer);
     /// <summary>
     /// Step IDs ignore case: "Step1" and "STEP1" are one key.
     /// </summary>
