@@ -140,22 +140,26 @@ public class StepPropertyValueEditorViewModel : ReactiveObject
     /// </summary>
     public void Refresh() => Text = DisplayText(StepPropertyValue);
 
+    /// <summary>
+    /// Each interaction's answer is taken back on the main thread: a handler may finish elsewhere,
+    /// and the value is shown by the view.
+    /// </summary>
     private async Task EditAsync()
     {
         switch (Kind)
         {
             case StepPropertyEditorKind.File:
-                var file = await ShowFileDialog.Handle(Unit.Default);
+                var file = await ShowFileDialog.Handle(Unit.Default).ObserveOn(RxApp.MainThreadScheduler);
                 if (file is not null)
                     SetExpression(ToPathExpression(file.FullName));
                 break;
             case StepPropertyEditorKind.Directory:
-                var directory = await ShowDirectoryDialog.Handle(Unit.Default);
+                var directory = await ShowDirectoryDialog.Handle(Unit.Default).ObserveOn(RxApp.MainThreadScheduler);
                 if (directory is not null)
                     SetExpression(ToPathExpression(directory.FullName));
                 break;
             case StepPropertyEditorKind.HotKey:
-                var hotkey = await ShowHotKeyReader.Handle(Unit.Default);
+                var hotkey = await ShowHotKeyReader.Handle(Unit.Default).ObserveOn(RxApp.MainThreadScheduler);
                 if (hotkey is not null)
                     SetValue(hotkey);
                 break;
@@ -163,15 +167,15 @@ public class StepPropertyValueEditorViewModel : ReactiveObject
                 await SelectElementAsync();
                 break;
             case StepPropertyEditorKind.ScreenRegion:
-                using (await HideWindowInteraction.Handle(Unit.Default))
+                using (await HideWindowInteraction.Handle(Unit.Default).ObserveOn(RxApp.MainThreadScheduler))
                 {
-                    var picture = await ShowScreenRegionSelector.Handle(Unit.Default);
+                    var picture = await ShowScreenRegionSelector.Handle(Unit.Default).ObserveOn(RxApp.MainThreadScheduler);
                     if (picture is not null)
                         SetValue(picture);
                 }
                 break;
             default:
-                await ShowEditorDialog.Handle(this);
+                await ShowEditorDialog.Handle(this).ObserveOn(RxApp.MainThreadScheduler);
                 break;
         }
     }
@@ -183,7 +187,7 @@ public class StepPropertyValueEditorViewModel : ReactiveObject
 
         try
         {
-            var settings = await ShowVisualElementSelector.Handle(new ElementSelectorRequest(ElementSelectorProvider));
+            var settings = await ShowVisualElementSelector.Handle(new ElementSelectorRequest(ElementSelectorProvider)).ObserveOn(RxApp.MainThreadScheduler);
             if (settings is not null)
             {
                 StepPropertyValue.Expression = null;
@@ -194,7 +198,7 @@ public class StepPropertyValueEditorViewModel : ReactiveObject
         catch (UnhandledInteractionException<ElementSelectorRequest, XPathSettings?> ex)
         {
             // The selector failed and has shown its error without an output.
-            await ShowElementSelectorError.Handle(ex);
+            await ShowElementSelectorError.Handle(ex).ObserveOn(RxApp.MainThreadScheduler);
         }
     }
 
