@@ -1,6 +1,7 @@
 using System.Reactive;
 using System.Reactive.Disposables;
 using Avalonia.ReactiveUI;
+using Avalonia.Threading;
 using EVVIVIO.Recorder.Desktop.Localization;
 using EVVIVIO.Recorder.Mvvm.ViewModels.Scraper;
 using ReactiveUI;
@@ -28,10 +29,14 @@ public partial class ScraperWindow : ReactiveWindow<ScraperViewModel>
 
             ViewModel!.ShowSelectionWindowInteraction.RegisterHandler(ShowSelectionWindow).DisposeWith(d);
             ViewModel.ShowErrorInteraction.RegisterHandler(ShowError).DisposeWith(d);
+            // Complete runs on a pool thread: the error window is closed on the UI thread.
             ViewModel.CloseErrorInteraction.RegisterHandler(context =>
             {
-                _errorWindow?.Close();
-                _errorWindow = null;
+                Dispatcher.UIThread.Invoke(() =>
+                {
+                    _errorWindow?.Close();
+                    _errorWindow = null;
+                });
                 context.SetOutput(Unit.Default);
             }).DisposeWith(d);
             ViewModel.CloseWindow.RegisterHandler(context =>
@@ -61,11 +66,14 @@ public partial class ScraperWindow : ReactiveWindow<ScraperViewModel>
 
     private void ShowError(IInteractionContext<(string TextBlock, string Reason)?, Unit> context)
     {
-        _errorWindow?.Close();
-        _errorWindow = new ErrorMessageWindow();
-        _errorWindow.errorTitle.Text = context.Input?.TextBlock;
-        _errorWindow.errorDescription.Text = context.Input?.Reason;
-        _errorWindow.Show(this);
+        Dispatcher.UIThread.Invoke(() =>
+        {
+            _errorWindow?.Close();
+            _errorWindow = new ErrorMessageWindow();
+            _errorWindow.errorTitle.Text = context.Input?.TextBlock;
+            _errorWindow.errorDescription.Text = context.Input?.Reason;
+            _errorWindow.Show(this);
+        });
 
         context.SetOutput(Unit.Default);
     }

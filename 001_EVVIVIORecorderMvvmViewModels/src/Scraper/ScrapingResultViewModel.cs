@@ -104,9 +104,10 @@ public sealed class ScrapingResultViewModel : ActivatableViewModel
         await ScrapDataCommand.IsExecuting.Where(x => !x).FirstAsync();
     }
 
-    private async Task ScrapDataAsync(CancellationToken cancellationToken)
+    // Without a command token the scrape starts on the caller's (UI) thread.
+    private async Task ScrapDataAsync()
     {
-        _scrapingCancellation = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken);
+        _scrapingCancellation = new CancellationTokenSource();
         var token = _scrapingCancellation.Token;
         ErrorMessage = null;
 
@@ -148,10 +149,12 @@ public sealed class ScrapingResultViewModel : ActivatableViewModel
             .Do(_ => XpathSettings.Remove(settings))
             .InvokeCommand(ScrapDataCommand);
 
-        // The editor changes the settings in place; the column is scraped again after it closes.
+        // The editor changes the settings in place; the column is scraped again, on the UI thread,
+        // after it closes.
         column.EditCommand
             .SelectMany(_ => ShowXPathEditorInteraction.Handle(
                 settings.Nodes.Select(node => new XPathNodeViewModel(node, _applicationOptions)).ToList()))
+            .ObserveOn(RxApp.MainThreadScheduler)
             .InvokeCommand(ScrapDataCommand);
 
         return column;

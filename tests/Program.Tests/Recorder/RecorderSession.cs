@@ -47,6 +47,8 @@ internal sealed class RecorderSession : IDisposable
 
     public RecorderSession(RecorderOrPickerMode startupMode = RecorderOrPickerMode.RecorderWeb, Func<IElementPickerFactory, IElementPickerFactory>? wrapFactory = null)
     {
+        // Picks complete on the UI thread, as they do in the program.
+        SynchronizationContext.SetSynchronizationContext(new AvaloniaSynchronizationContext());
         var page = new HtmlDocument();
         page.LoadHtml(Page);
         var factory = new DocumentElementPickerFactory(page, new XPathDocument(XmlReader.Create(new StringReader(Desktop))), _picks.Reader);
@@ -84,16 +86,20 @@ internal sealed class RecorderSession : IDisposable
     public void Press(Key key, RawInputModifiers modifiers = RawInputModifiers.None) =>
         Window.KeyPress(key, modifiers, PhysicalKey.None, null);
 
-    public static async Task Until(Func<bool> condition)
+    /// <summary>
+    /// Runs the UI thread's jobs until the condition holds; the test keeps the UI thread meanwhile.
+    /// </summary>
+    public static Task Until(Func<bool> condition)
     {
-        for (var i = 0; i < 500 && !condition(); i++)
+        for (var i = 0; i < 1000 && !condition(); i++)
         {
             Dispatcher.UIThread.RunJobs();
-            await Task.Delay(10);
+            Thread.Sleep(5);
         }
 
         Dispatcher.UIThread.RunJobs();
         Assert.True(condition());
+        return Task.CompletedTask;
     }
 
     /// <summary>
@@ -109,6 +115,7 @@ internal sealed class RecorderSession : IDisposable
 
     public void Dispose()
     {
+        Dispatcher.UIThread.RunJobs();
         Window.Close();
         _hook.Dispose();
     }

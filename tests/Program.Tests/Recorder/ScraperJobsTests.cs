@@ -158,8 +158,10 @@ public class ScraperJobsTests
         id.isEnabled.IsChecked = false;
         Assert.Equal("/html//table/tr/td[position()=1]", settings.XPath);
 
+        var scraped = session.Result.DataTable;
         editor.Close();
-        await RecorderSession.Until(() => session.Owned<XPathEditorWindow>() is null);
+        await RecorderSession.Until(() => session.Result.DataTable != scraped);
+        Assert.Equal("1001", session.Result.DataTable!.Rows[0][0]);
     }
 
     [AvaloniaFact]
