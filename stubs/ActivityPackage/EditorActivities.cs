@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using Activities.ML.Models;
 using BR.XPath;
+using Evvivio.Common;
 using VALVINOR.Collections;
 using VALVINOR.Core;
 using VALVINOR.Core.Attributes;
@@ -67,12 +68,12 @@ public class CountLines : Activity
 [Description("Lists the files of a folder (the folder picker).")]
 public class ListFolder : Activity
 {
-    public DirectoryInfo Folder { get; set; }
+    public DirectoryPath Folder { get; set; }
 
     [IsOut]
     public string[] Files { get; set; } = [];
 
-    public override void Execute(int? optionID) => Files = Folder.GetFiles().Select(f => f.Name).ToArray();
+    public override void Execute(int? optionID) => Files = new DirectoryInfo(Folder).GetFiles().Select(f => f.Name).ToArray();
 }
 
 [ScreenName("Click element")]

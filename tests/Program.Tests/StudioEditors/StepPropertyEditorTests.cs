@@ -49,7 +49,7 @@ public class EditorsActivity : Activity
     public TeachMLInputModel Training { get; set; }
     [FilePathChooser("*.txt", "*.csv")]
     public string FilePath { get; set; }
-    public DirectoryInfo Folder { get; set; }
+    public Evvivio.Common.DirectoryPath Folder { get; set; }
     public HotkeyArguments Hotkey { get; set; }
     public XPathSettings Element { get; set; }
     public Picture Region { get; set; }

@@ -1,6 +1,7 @@
 using Activities.ML.Models;
 using BR.Master.FormModels;
 using BR.XPath;
+using Evvivio.Common;
 using Images.Core;
 using ReactiveUI;
 using Studio.Models;
@@ -117,9 +118,9 @@ public class StepPropertyValueEditorViewModel : ReactiveObject
         var type = property.Type;
         if (type == typeof(ExpressionArguments) || type == typeof(FormFieldModel) || type == typeof(DictionarySettings) || type == typeof(TeachMLInputModel))
             return StepPropertyEditorKind.Dialog;
-        if (type == typeof(FileInfo) || property.FilePathChooserFileExtensions.Length > 0)
+        if (property.FilePathChooserFileExtensions.Length > 0)
             return StepPropertyEditorKind.File;
-        if (type == typeof(DirectoryInfo))
+        if (type == typeof(DirectoryPath))
             return StepPropertyEditorKind.Directory;
         if (type == typeof(HotkeyArguments))
             return StepPropertyEditorKind.HotKey;
