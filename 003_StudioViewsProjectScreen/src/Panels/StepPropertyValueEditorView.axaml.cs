@@ -22,6 +22,8 @@ public partial class StepPropertyValueEditorView : ReactiveUserControl<StepPrope
             this.Bind(ViewModel, vm => vm.Text, v => v.ValueBox.Text).DisposeWith(d);
             this.OneWayBind(ViewModel, vm => vm.IsTextEditable, v => v.ValueBox.IsReadOnly, editable => !editable).DisposeWith(d);
             this.BindCommand(ViewModel, vm => vm.EditCommand, v => v.EditButton).DisposeWith(d);
+            this.BindCommand(ViewModel, vm => vm.SelectElementCommand, v => v.SelectElementButton).DisposeWith(d);
+            this.OneWayBind(ViewModel, vm => vm.IsElement, v => v.SelectElementButton.IsVisible).DisposeWith(d);
 
             this.BindShowEditorDialogInteraction().DisposeWith(d);
             this.BindShowElementSelectorInteraction().DisposeWith(d);

@@ -251,6 +251,9 @@ public class StepPropertyEditorTests : IDisposable
         {
             Assert.Same(settings, value.XPathSettings);
             Assert.Equal("/html/body", Editor("Element").ViewModel!.Text);
+            // Edit opens the picked element's XPath settings.
+            Edit("Element");
+            Assert.True(Assert.IsType<PropertyEditorScreenView>(Dialog().Content).ViewModel!.IsXPathEditor);
         }
     }
 

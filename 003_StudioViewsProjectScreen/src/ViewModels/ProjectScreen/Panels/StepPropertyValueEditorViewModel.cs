@@ -55,6 +55,7 @@ public class StepPropertyValueEditorViewModel : ReactiveObject
         _text = DisplayText(stepPropertyValue);
 
         EditCommand = ReactiveCommand.CreateFromTask(EditAsync);
+        SelectElementCommand = ReactiveCommand.CreateFromTask(SelectElementAsync);
         this.WhenAnyValue(x => x.Text)
             .Skip(1)
             .Where(text => text != DisplayText(StepPropertyValue))
@@ -91,6 +92,13 @@ public class StepPropertyValueEditorViewModel : ReactiveObject
     public bool IsTextEditable => Kind is StepPropertyEditorKind.Expression or StepPropertyEditorKind.File or StepPropertyEditorKind.Directory;
 
     public ReactiveCommand<Unit, Unit> EditCommand { get; }
+
+    /// <summary>
+    /// Picks the element again; Edit opens the XPath settings of the one picked.
+    /// </summary>
+    public ReactiveCommand<Unit, Unit> SelectElementCommand { get; }
+
+    public bool IsElement => Kind == StepPropertyEditorKind.Element;
 
     public Interaction<StepPropertyValueEditorViewModel, Unit> ShowEditorDialog { get; } = new();
 
@@ -164,7 +172,7 @@ public class StepPropertyValueEditorViewModel : ReactiveObject
                 if (hotkey is not null)
                     SetValue(hotkey);
                 break;
-            case StepPropertyEditorKind.Element:
+            case StepPropertyEditorKind.Element when StepPropertyValue.XPathSettings is null:
                 await SelectElementAsync();
                 break;
             case StepPropertyEditorKind.ScreenRegion:
