@@ -315,6 +315,27 @@ public class StepPropertyEditorTests : IDisposable
         Assert.Equal((name, patterns), (type.Name, string.Join(',', type.Patterns!)));
     }
 
+    [Fact]
+    public void TrainingWizardReadsTheColumnsOfTheFileRelativeToTheProject()
+    {
+        var files = new System.IO.Abstractions.TestingHelpers.MockFileSystem();
+        files.AddFile(Path.Combine(_dir, "data.csv"), new("Age;Name;Married;Segment\n34.5;Ann;true;B\n"));
+        var input = new TeachMLInputModel();
+        var wizard = new studio::Studio.ViewModels.MLWizard.NewViewModels.TeachMLWizardViewModel(files, input)
+        {
+            ScriptDocument = new studio::Studio.ViewModels.ProjectScreen.ScriptDocument(Path.Combine(_dir, "main.pix")),
+            TrainingDataFilePath = "data.csv",
+            Delimiter = ";",
+        };
+
+        wizard.ReadColumns();
+
+        Assert.Equal(';', input.CsvDelimeter);
+        Assert.Equal(["Age:Numeric", "Name:Text", "Married:Boolean", "Segment:Text"], input.ColumnData.Select(c => $"{c.ColumnName}:{c.ColumnType}"));
+        Assert.Equal("Segment", Assert.Single(input.ColumnData, c => c.IsLabel).ColumnName);
+        Assert.All(input.ColumnData, c => Assert.True(c.IsUsed));
+    }
+
     private sealed class FakeScreen : IVirtualScreen
     {
         public Picture GetScreenshot(System.Drawing.Rectangle? area) =>

@@ -1,6 +1,5 @@
 using System.IO;
 using VALVINOR.Engine;
-using VALVINOR.Logic;
 using VALVINOR.Logic.Savers;
 
 namespace Studio.ViewModels.ProjectScreen;
@@ -11,10 +10,9 @@ namespace Studio.ViewModels.ProjectScreen;
 /// </summary>
 public class ScriptDocument
 {
-    public ScriptDocument(string filePath, Script? script = null, string? projectDirectory = null)
+    public ScriptDocument(string filePath, string? projectDirectory = null)
     {
         FilePath = Path.GetFullPath(filePath);
-        Script = script;
         Catalog = Path.GetDirectoryName(FilePath) ?? string.Empty;
         ProjectTree = projectDirectory is null ? null : new ProjectTree(projectDirectory);
     }
@@ -24,14 +22,11 @@ public class ScriptDocument
     /// </summary>
     public static ScriptDocument Open(string filePath)
     {
-        var saver = new FileSaver(filePath);
-        var projectPath = saver.GetRobotizationProjectPath();
-        return new ScriptDocument(filePath, saver.ReadScript(out _), projectPath is null ? null : Path.GetDirectoryName(projectPath));
+        var projectPath = new FileSaver(filePath).GetRobotizationProjectPath();
+        return new ScriptDocument(filePath, projectPath is null ? null : Path.GetDirectoryName(projectPath));
     }
 
     public string FilePath { get; }
-
-    public Script? Script { get; }
 
     /// <summary>
     /// The folder of the script file.

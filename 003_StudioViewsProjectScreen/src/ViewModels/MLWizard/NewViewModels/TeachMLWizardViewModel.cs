@@ -93,7 +93,11 @@ public class TeachMLWizardViewModel : ReactiveObject
         string[] lines;
         try
         {
-            lines = _fileSystem.File.ReadLines(TrainingDataFilePath!).Take(2).ToArray();
+            // A relative path is taken from the project's folder.
+            var path = TrainingDataFilePath!;
+            if (!_fileSystem.Path.IsPathRooted(path) && ScriptDocument is not null)
+                path = _fileSystem.Path.Combine(ScriptDocument.ProjectTree?.DirectoryPath ?? ScriptDocument.Catalog, path);
+            lines = _fileSystem.File.ReadLines(path).Take(2).ToArray();
         }
         catch (Exception ex) when (ex is System.IO.IOException or UnauthorizedAccessException or ArgumentException)
         {
