@@ -492,5 +492,14 @@ namespace Studio.Localization {
                 return ResourceManager.GetString("TeachMLWizard_ReadColumns", resourceCulture);
             }
         }
+
+        /// <summary>
+        ///   Looks up a localized string similar to No element selector is available.
+        /// </summary>
+        public static string ElementSelector_NotAvailable {
+            get {
+                return ResourceManager.GetString("ElementSelector_NotAvailable", resourceCulture);
+            }
+        }
     }
 }

@@ -4,6 +4,8 @@ using BR.XPath;
 using Evvivio.Common;
 using Images.Core;
 using ReactiveUI;
+using Studio.Interactions;
+using Studio.Localization;
 using Studio.Models;
 using Studio.Selectors;
 using System;
@@ -56,6 +58,10 @@ public class StepPropertyValueEditorViewModel : ReactiveObject
 
         EditCommand = ReactiveCommand.CreateFromTask(EditAsync);
         SelectElementCommand = ReactiveCommand.CreateFromTask(SelectElementAsync);
+        // What fails in an editor (no screen or selector here, say) is shown, and the editor stays usable.
+        EditCommand.ThrownExceptions.Merge(SelectElementCommand.ThrownExceptions)
+            .SelectMany(ex => MessageInteractions.Error.Handle(ex))
+            .Subscribe();
         this.WhenAnyValue(x => x.Text)
             .Skip(1)
             .Where(text => text != DisplayText(StepPropertyValue))
@@ -192,7 +198,7 @@ public class StepPropertyValueEditorViewModel : ReactiveObject
     private async Task SelectElementAsync()
     {
         if (ElementSelectorProvider is null)
-            return;
+            throw new InvalidOperationException(UIElements.ElementSelector_NotAvailable);
 
         try
         {
