@@ -501,5 +501,14 @@ namespace Studio.Localization {
                 return ResourceManager.GetString("ElementSelector_NotAvailable", resourceCulture);
             }
         }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Pick.
+        /// </summary>
+        public static string StepPropertyEditor_SelectElement {
+            get {
+                return ResourceManager.GetString("StepPropertyEditor_SelectElement", resourceCulture);
+            }
+        }
     }
 }

@@ -1,6 +1,7 @@
 using Avalonia.Controls;
 using Avalonia.ReactiveUI;
 using ReactiveUI;
+using Studio.Localization;
 using Studio.ViewModels.ProjectScreen.Panels;
 using System;
 using System.Reactive.Disposables;
@@ -16,6 +17,7 @@ public partial class StepPropertyValueEditorView : ReactiveUserControl<StepPrope
     public StepPropertyValueEditorView()
     {
         InitializeComponent();
+        SelectElementButton.Content = UIElements.StepPropertyEditor_SelectElement;
         this.WhenActivated(d =>
         {
             this.OneWayBind(ViewModel, vm => vm.Name, v => v.NameText.Text).DisposeWith(d);
