@@ -10,8 +10,6 @@ namespace Studio.ViewModels.Editors;
 /// </summary>
 public class DictionaryCreatorViewModel(DictionarySettings settings) : ArgumentListViewModel(settings.ArgumentsToCompile)
 {
-    public DictionarySettings Settings { get; } = settings;
-
     public AbstractStep? Step { get; init; }
 
     public StepPropertyValue? StepPropertyValue { get; init; }
