@@ -34,9 +34,11 @@ foreach (var library in libraries)
 
 // 3. packages.config of the lock file's packages for the framework this process runs on.
 var packagesConfigPath = Path.Combine(Path.GetTempPath(), "obsanex-nuget-example", "packages.config");
+if (File.Exists(packagesConfigPath))
+    File.Delete(packagesConfigPath);
 var framework = new NuGetFrameworkProvider();
 var packagesConfig = new LocalDependencyPackagesConfigLocal(fileSystem, new PackagesConfigFactory(fileSystem), new LocalDependencyConfig(fileSystem, Path.GetFullPath(args[1])), framework);
 packagesConfig.CopyTo(packagesConfigPath);
 Console.WriteLine($"{packagesConfigPath} ({framework.CurrentFramework.GetShortFolderName()}):");
-Console.WriteLine(File.Exists(packagesConfigPath) ? File.ReadAllText(packagesConfigPath) : "(no target for this framework: not written)");
+Console.WriteLine(File.Exists(packagesConfigPath) ? File.ReadAllText(packagesConfigPath) : "(not written: the lock file has no packages for this framework)");
 return 0;
