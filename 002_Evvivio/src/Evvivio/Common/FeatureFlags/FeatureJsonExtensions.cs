@@ -34,16 +34,9 @@ public static class FeatureJsonExtensions
             return false;
         if (string.Equals(name, frameworkName, StringComparison.OrdinalIgnoreCase))
             return true;
+        // The programs target .NET: "net10.0" is the short name of ".NETCoreApp,Version=v10.0"
         var framework = new FrameworkName(frameworkName);
-        var version = framework.Version;
-        var shortName = framework.Identifier switch
-        {
-            ".NETCoreApp" when version.Major >= 5 => $"net{version.Major}.{version.Minor}",
-            ".NETCoreApp" => $"netcoreapp{version.Major}.{version.Minor}",
-            ".NETStandard" => $"netstandard{version.Major}.{version.Minor}",
-            ".NETFramework" => $"net{version.Major}{version.Minor}{(version.Build > 0 ? version.Build : "")}",
-            _ => null
-        };
-        return string.Equals(name, shortName, StringComparison.OrdinalIgnoreCase);
+        return framework.Identifier == ".NETCoreApp"
+            && string.Equals(name, $"net{framework.Version.Major}.{framework.Version.Minor}", StringComparison.OrdinalIgnoreCase);
     }
 }
