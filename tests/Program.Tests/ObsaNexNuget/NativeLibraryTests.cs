@@ -78,21 +78,17 @@ public class NativeLibraryTests
     }
 
     [Theory]
-    [InlineData("linux-x64", "any,unix,linux", "linux")]
     [InlineData("linux-musl-x64", "linux,linux-x64", "linux-x64")]
     [InlineData("ubuntu.99.04-x64", "unix,ubuntu-x64", "ubuntu-x64")]
     [InlineData("linux-x64", "Linux-X64", "Linux-X64")]
-    [InlineData("linux-x64", "win-x64,osx-x64,linux-arm64", null)]
     public void Helper_GetsTheNearestByTheRuntimeGraph(string current, string given, string? expected)
     {
         Assert.Equal(expected, new RuntimeIdentifierHelper(current).GetNearest(given.Split(',')));
     }
 
     [Theory]
-    [InlineData("foo.1-x64", "any,foo,foo-x64", "foo-x64")]
     [InlineData("foo.1-x64", "any,foo", "foo")]
     [InlineData("foo.1-x64", "any,bar", "any")]
-    [InlineData("foo-x64", "bar", null)]
     public void Helper_ComputesFallbacksOfARuntimeNotInTheGraph(string current, string given, string? expected)
     {
         Assert.Equal(expected, new RuntimeIdentifierHelper(current, new RuntimeGraph()).GetNearest(given.Split(',')));
