@@ -14,10 +14,6 @@ namespace VALVINOR.Loggers
             _logger = logger ?? throw new ArgumentNullException(nameof(logger));
         }
 
-        public void Info(string message) => _logger.Info(message);
-
-        public void Warn(string message) => _logger.Warn(message);
-
         /// <summary>
         /// The exception, when given, is logged with the message.
         /// </summary>
