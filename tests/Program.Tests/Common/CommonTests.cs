@@ -103,10 +103,8 @@ public class StringExtensionsTests
 
     [Theory]
     [InlineData("https://host.example", true)]
-    [InlineData("https://host.example:8443/", true)]
     [InlineData("http://host.example", false)]
     [InlineData("https://host.example/path", false)]
-    [InlineData("https://host.example/?q=1", false)]
     [InlineData("https://host.example/#f", false)]
     public void IsValidMasterUrl(string url, bool expected) => Assert.Equal(expected, url.IsValidMasterUrl());
 

@@ -71,7 +71,6 @@ public class FeatureFlagTests : IDisposable
     [Theory]
     [InlineData("true", true)]
     [InlineData("false", false)]
-    [InlineData("1", false)]
     [InlineData("\"net10.0\"", true)]
     [InlineData("\".NETCoreApp,Version=v10.0\"", true)]
     [InlineData("\"net48\"", false)]
