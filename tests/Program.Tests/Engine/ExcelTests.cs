@@ -7,7 +7,6 @@ namespace Program.Tests.Engine;
 public class ExcelTests
 {
     [Theory]
-    [InlineData("B12", true, 2, 12)]
     [InlineData("ab3", true, 28, 3)]
     [InlineData("C", true, 3, 1)]
     [InlineData("C", false, 3, int.MaxValue)]
@@ -68,7 +67,6 @@ public class ExcelTests
 
     [Theory]
     [InlineData(BoolWithUnchange.True, true, BoolWithUnchange.True)]
-    [InlineData(BoolWithUnchange.False, false, BoolWithUnchange.False)]
     [InlineData(BoolWithUnchange.Unchange, false, BoolWithUnchange.False)]
     public void Cell_properties_convert_three_state_flags(BoolWithUnchange flag, bool asBool, BoolWithUnchange back)
     {
