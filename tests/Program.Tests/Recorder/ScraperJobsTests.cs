@@ -154,6 +154,7 @@ public class ScraperJobsTests
 
         id.variables.SelectedItem = "orderId";
         Assert.Equal("/html//table[@id={orderId}]/tr/td[position()=1]", settings.XPath);
+        await RecorderSession.Until(() => id.variables.GetVisualDescendants().OfType<Avalonia.Controls.TextBlock>().Any(t => t.Text == "orderId"));
 
         id.isEnabled.IsChecked = false;
         Assert.Equal("/html//table/tr/td[position()=1]", settings.XPath);
