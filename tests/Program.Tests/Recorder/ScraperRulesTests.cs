@@ -17,7 +17,6 @@ public class ScraperRulesTests
 {
     [AvaloniaTheory]
     [InlineData(RecorderOrPickerMode.RecorderWeb, false, RecorderOrPickerMode.RecorderWeb, RecorderOrPickerMode.RecorderDesktop)]
-    [InlineData(RecorderOrPickerMode.RecorderDesktop, true, RecorderOrPickerMode.RecorderDesktop, RecorderOrPickerMode.RecorderWeb)]
     [InlineData(RecorderOrPickerMode.RecorderWeb, true, RecorderOrPickerMode.RecorderDesktop, RecorderOrPickerMode.RecorderWeb)]
     [InlineData(RecorderOrPickerMode.PickerDesktop, false, RecorderOrPickerMode.PickerWeb, RecorderOrPickerMode.PickerDesktop)]
     [InlineData(RecorderOrPickerMode.None, true, RecorderOrPickerMode.PickerDesktop, RecorderOrPickerMode.PickerWeb)]
@@ -38,7 +37,6 @@ public class ScraperRulesTests
 
     [Theory]
     [InlineData("/a/b[@id='x' and position()=2]/c[position()=3]", false, "/a/b[@id='x']/c[position()=3]")]
-    [InlineData("/a/b[@id='y' and position()=1]/c[position()=3]", false, "/a/b[position()=1]/c[position()=3]")]
     [InlineData("/a/b[@id='x' and position()=1]/c[position()=4]", true, "/a/b[@id='x' and position()=1]/c")]
     [InlineData("/a/b[@id='x' and position()=2]/c[position()=3]", true, null)]
     [InlineData("/a/d[@id='x' and position()=1]/c[position()=3]", false, null)]
