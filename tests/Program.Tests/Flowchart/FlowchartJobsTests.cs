@@ -2,17 +2,14 @@ using System.Numerics;
 using UI.Flowchart.Enums;
 using UI.Flowchart.Models;
 using UI.Flowchart.Services.CanvasShiftDirection;
-using UI.Flowchart.ViewModels.Connectors.NodeConnectors;
 using UI.Flowchart.ViewModels.StepNodes;
 using Xunit;
+using static Program.Tests.Flowchart.FlowchartTestSteps;
 
 namespace Program.Tests.Flowchart;
 
 public class FlowchartJobsTests
 {
-    private static NodeConnectorViewModel Connector(NodeViewModel node, NodeSide side) =>
-        node.NodeConnectors.First(x => x.Side == side && x is not InternalContainerHeaderConnectorViewModel);
-
     [Fact]
     public async Task Connect_PathRunsOrthogonallyAroundStepsAndFollowsAMovedStep()
     {

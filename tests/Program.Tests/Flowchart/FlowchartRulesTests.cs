@@ -6,14 +6,12 @@ using UI.Flowchart.ViewModels;
 using UI.Flowchart.ViewModels.Connectors.NodeConnectors;
 using UI.Flowchart.ViewModels.StepNodes;
 using Xunit;
+using static Program.Tests.Flowchart.FlowchartTestSteps;
 
 namespace Program.Tests.Flowchart;
 
 public class FlowchartRulesTests
 {
-    private static NodeConnectorViewModel Connector(NodeViewModel node, NodeSide side) =>
-        node.NodeConnectors.First(x => x.Side == side && x is not InternalContainerHeaderConnectorViewModel);
-
     [Theory]
     [InlineData(NodeSide.Left, 0, 87, 80)]
     [InlineData(NodeSide.Left, 1, 87, 100)]

@@ -1,4 +1,6 @@
+using UI.Flowchart.Enums;
 using UI.Flowchart.ViewModels;
+using UI.Flowchart.ViewModels.Connectors.NodeConnectors;
 using UI.Flowchart.ViewModels.StepNodes;
 using UI.Flowchart.ViewModels.StepNodes.Containers;
 using VALVINOR.Logic;
@@ -13,6 +15,9 @@ internal static class FlowchartTestSteps
         flowchart.Activator.Activate();
         return flowchart;
     }
+
+    internal static NodeConnectorViewModel Connector(NodeViewModel node, NodeSide side) =>
+        node.NodeConnectors.First(x => x.Side == side && x is not InternalContainerHeaderConnectorViewModel);
 
     internal static async Task<NodeViewModel> AddStepAsync(this FlowchartViewModel flowchart, float x, float y,
         float width = 100, float height = 50, ContainerNodeViewModel? parent = null)
