@@ -38,8 +38,7 @@ def relay(host):
         host.stdin.flush()
 
 
-def pipe_path(host_path):
-    browser = os.path.basename(os.path.dirname(os.path.abspath(host_path))).lower()
+def pipe_path(browser):
     user = getpass.getuser().replace("\\", "_").replace("-", "_").replace(".", "_")
     return os.path.join(tempfile.gettempdir(), f"CoreFxPipe_{browser}MessagingPipe_{user}")
 
@@ -63,6 +62,11 @@ def main():
     if not args:
         sys.exit(__doc__)
     host_path, calls = args[0], [args[i + 1] for i, a in enumerate(args) if a == "--call"]
+    browser = os.path.basename(os.path.dirname(os.path.abspath(host_path))).lower()
+    if browser == "yandex":
+        # The Yandex host on Linux ends unless its parent has the browser's process name.
+        import ctypes
+        ctypes.CDLL(None).prctl(15, b"yandex_browser", 0, 0, 0)  # PR_SET_NAME
     host = subprocess.Popen([host_path, "chrome-extension://browserstandin/"],
                             stdin=subprocess.PIPE, stdout=subprocess.PIPE)
     print(f"host pid {host.pid}", file=sys.stderr, flush=True)
@@ -71,7 +75,7 @@ def main():
         sys.exit(host.wait())
 
     import socket
-    path = pipe_path(host_path)
+    path = pipe_path(browser)
     for _ in range(300):
         try:
             sock = socket.socket(socket.AF_UNIX, socket.SOCK_STREAM)
