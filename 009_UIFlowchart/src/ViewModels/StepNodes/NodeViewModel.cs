@@ -62,8 +62,6 @@ public class NodeViewModel : FlowchartItemViewModel
 
     public IReadOnlyList<NodeConnectorViewModel> NodeConnectors => _nodeConnectors;
 
-    public IReadOnlyList<ArrowConnectorViewModel> AttachedArrowConnectors => _attachedArrowConnectors;
-
     public ContainerNodeViewModel? ParentContainerNode { get; internal set; }
 
     public bool HasSize => Width > 0 && Height > 0;

@@ -45,8 +45,6 @@ public class NodeConnectorViewModel : FlowchartItemViewModel
 
     public NodeSide Side => _repositionService.NodeConnectorSide;
 
-    public NodeConnectorOrientation Orientation => _repositionService.NodeConnectorOrientation;
-
     [Reactive]
     public float X { get; private set; }
 
