@@ -34,8 +34,8 @@ public sealed class ScrapingResultViewModel : ActivatableViewModel
         CompleteCommand = ReactiveCommand.Create(GetXmlString);
         ScrapDataCommand = ReactiveCommand.CreateFromTask(ScrapDataAsync);
 
-        // A finished scrape shows its table.
-        ScrapDataCommand.InvokeCommand(ShowDataTableCommand);
+        // A finished scrape shows its table; a failed one leaves its error shown.
+        ScrapDataCommand.Where(_ => ErrorMessage is null).InvokeCommand(ShowDataTableCommand);
     }
 
     /// <summary>

@@ -190,6 +190,19 @@ public class ScraperJobsTests
     }
 
     [AvaloniaFact]
+    public async Task ErrorWindow_StaysOpenWhenAColumnCanNotBeScraped()
+    {
+        using var session = new RecorderSession();
+        await session.PickOrdersAsync();
+        session.Result.Columns[0].XPathSettings.Nodes[2].Attributes[0].IsCSharpExpression = true;
+
+        session.Result.ScrapDataCommand.Execute().Subscribe();
+
+        await RecorderSession.Until(() => session.Owned<ErrorMessageWindow>() is not null);
+        Assert.Equal("The data could not be scraped", session.Owned<ErrorMessageWindow>()!.errorTitle.Text);
+    }
+
+    [AvaloniaFact]
     public async Task ErrorWindow_ShowsTitleAndReasonAndItsButtonClosesIt()
     {
         using var session = new RecorderSession();
