@@ -4,9 +4,7 @@ namespace MsBox.Avalonia.Enums;
 public enum ButtonEnum
 {
     Ok,
-    YesNo,
-    OkCancel,
-    YesNoCancel
+    YesNo
 }
 
 public enum ButtonResult
@@ -14,16 +12,12 @@ public enum ButtonResult
     Ok,
     Yes,
     No,
-    Cancel,
     None
 }
 
 public enum Icon
 {
     None,
-    Info,
     Success,
-    Warning,
-    Error,
-    Question
+    Error
 }

@@ -53,8 +53,6 @@ internal sealed class MessageBoxStandard(string title, string text, ButtonEnum b
     private static ButtonResult[] ButtonsOf(ButtonEnum buttons) => buttons switch
     {
         ButtonEnum.YesNo => [ButtonResult.Yes, ButtonResult.No],
-        ButtonEnum.OkCancel => [ButtonResult.Ok, ButtonResult.Cancel],
-        ButtonEnum.YesNoCancel => [ButtonResult.Yes, ButtonResult.No, ButtonResult.Cancel],
         _ => [ButtonResult.Ok]
     };
 }
