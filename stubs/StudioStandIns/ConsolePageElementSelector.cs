@@ -51,15 +51,15 @@ public class ConsolePageElementSelector : IElementSelectorProvider
             var attributes = new List<XPathAttribute>();
             var attribute = current.Clone();
             for (var more = attribute.MoveToFirstAttribute(); more; more = attribute.MoveToNextAttribute())
-                attributes.Add(new XPathAttribute(attribute.Name, attribute.Value));
+                attributes.Add(new XPathAttribute(attribute.LocalName, attribute.Value));
 
             var siblings = current.Clone();
             siblings.MoveToParent();
-            var sameName = siblings.SelectChildren(current.Name, string.Empty).Cast<XPathNavigator>().ToList();
+            var sameName = siblings.SelectChildren(current.LocalName, string.Empty).Cast<XPathNavigator>().ToList();
             var position = sameName.FindIndex(x => x.IsSamePosition(current)) + 1;
             attributes.Add(new XPathAttribute(XPathAttribute.PositionName, position.ToString(), sameName.Count > 1));
 
-            nodes.Insert(0, new XPathNode(current.Name, attributes));
+            nodes.Insert(0, new XPathNode(current.LocalName, attributes));
             if (!current.MoveToParent())
                 break;
         }
