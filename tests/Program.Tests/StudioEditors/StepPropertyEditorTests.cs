@@ -305,7 +305,7 @@ public class StepPropertyEditorTests : IDisposable
         Assert.True(_window.IsVisible);
     }
 
-    [Theory]
+    [AvaloniaTheory]
     [InlineData("(*.txt;*.csv|*.txt;*.csv)", "*.txt;*.csv", "*.txt,*.csv")]
     [InlineData("Text (*.txt)|*.txt", "Text (*.txt)", "*.txt")]
     [InlineData("All files", "All files", "*.*")]
@@ -315,7 +315,7 @@ public class StepPropertyEditorTests : IDisposable
         Assert.Equal((name, patterns), (type.Name, string.Join(',', type.Patterns!)));
     }
 
-    [Fact]
+    [AvaloniaFact]
     public void TrainingWizardReadsTheColumnsOfTheFileRelativeToTheProject()
     {
         var files = new System.IO.Abstractions.TestingHelpers.MockFileSystem();
