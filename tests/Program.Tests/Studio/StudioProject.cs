@@ -183,6 +183,13 @@ public sealed class StudioProject : IDisposable
 
     public void Dispose()
     {
+        // The view model searches 300 ms after a change, scheduled from a timer's thread through
+        // Dispatcher.UIThread: that search runs here, on this test's dispatcher. Left pending, it
+        // would reach Dispatcher.UIThread between two tests and take it for the timer's thread, and
+        // the next test would fail with "Call from invalid thread".
+        for (var until = DateTime.UtcNow.AddMilliseconds(400); View is not null
+             && (DateTime.UtcNow < until || View.ViewModel!.IsLoading) && DateTime.UtcNow < until.AddSeconds(10); Thread.Sleep(10))
+            Dispatcher.UIThread.RunJobs();
         View?.Close();
         try { System.IO.Directory.Delete(Root, recursive: true); } catch (IOException) { }
     }
