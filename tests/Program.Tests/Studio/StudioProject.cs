@@ -185,8 +185,8 @@ public sealed class StudioProject : IDisposable
     {
         // The view model searches 300 ms after a change, scheduled from a timer's thread through
         // Dispatcher.UIThread: that search runs here, on this test's dispatcher. Left pending, it
-        // would reach Dispatcher.UIThread between two tests and take it for the timer's thread, and
-        // the next test would fail with "Call from invalid thread".
+        // could create Dispatcher.UIThread from the timer's thread while the headless session swaps
+        // applications, and the next test would fail at its first dispatcher frame.
         for (var until = DateTime.UtcNow.AddMilliseconds(400); View is not null
              && (DateTime.UtcNow < until || View.ViewModel!.IsLoading) && DateTime.UtcNow < until.AddSeconds(10); Thread.Sleep(10))
             Dispatcher.UIThread.RunJobs();
