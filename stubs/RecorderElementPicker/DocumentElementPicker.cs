@@ -63,7 +63,8 @@ public sealed class DocumentElementPicker(string name, IXPathNavigable? document
         return settings;
     }
 
-    private static XPathSettings ToSettings(XPathNavigator element)
+    /// <summary>The XPath settings of an element's path; the studio's element selector stand-in picks with it too.</summary>
+    public static XPathSettings ToSettings(XPathNavigator element)
     {
         var nodes = new List<XPathNode>();
         var current = element.Clone();

@@ -4,6 +4,7 @@ using BR.Enums;
 using BR.XPath;
 using HtmlDocument = HtmlAgilityPack.HtmlDocument;
 using Studio.Selectors;
+using EVVIVIO.Recorder.Picker.StandIn;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -43,26 +44,6 @@ public class ConsolePageElementSelector : IElementSelectorProvider
         if (_page.CreateNavigator()!.SelectSingleNode(xpath) is not { NodeType: XPathNodeType.Element } element)
             throw new InvalidOperationException($"No element of the page at {xpath}.");
 
-        // One node per element from the root down, with its attributes and its place among the
-        // siblings of its name.
-        var nodes = new List<XPathNode>();
-        for (var current = element.Clone(); current.NodeType == XPathNodeType.Element; )
-        {
-            var attributes = new List<XPathAttribute>();
-            var attribute = current.Clone();
-            for (var more = attribute.MoveToFirstAttribute(); more; more = attribute.MoveToNextAttribute())
-                attributes.Add(new XPathAttribute(attribute.LocalName, attribute.Value));
-
-            var siblings = current.Clone();
-            siblings.MoveToParent();
-            var sameName = siblings.SelectChildren(current.LocalName, string.Empty).Cast<XPathNavigator>().ToList();
-            var position = sameName.FindIndex(x => x.IsSamePosition(current)) + 1;
-            attributes.Add(new XPathAttribute(XPathAttribute.PositionName, position.ToString(), sameName.Count > 1));
-
-            nodes.Insert(0, new XPathNode(current.LocalName, attributes));
-            if (!current.MoveToParent())
-                break;
-        }
-        return new XPathSettings(nodes);
+        return DocumentElementPicker.ToSettings(element);
     }
 }
