@@ -183,13 +183,6 @@ public sealed class StudioProject : IDisposable
 
     public void Dispose()
     {
-        // The view model searches 300 ms after a change, scheduled from a timer's thread through
-        // Dispatcher.UIThread: that search runs here, on this test's dispatcher. Left pending, it
-        // could create Dispatcher.UIThread from the timer's thread while the headless session swaps
-        // applications, and the next test would fail at its first dispatcher frame.
-        for (var until = DateTime.UtcNow.AddMilliseconds(400); View is not null
-             && (DateTime.UtcNow < until || View.ViewModel!.IsLoading) && DateTime.UtcNow < until.AddSeconds(10); Thread.Sleep(10))
-            Dispatcher.UIThread.RunJobs();
         View?.Close();
         try { System.IO.Directory.Delete(Root, recursive: true); } catch (IOException) { }
     }
