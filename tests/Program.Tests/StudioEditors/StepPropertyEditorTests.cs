@@ -258,10 +258,12 @@ public class StepPropertyEditorTests : IDisposable
     }
 
     [AvaloniaTheory]
-    [InlineData(false)]
-    [InlineData(true)]
-    public void ScreenRegionGivesThePictureOfTheRegionOrNoneOnCancel(bool cancel)
+    [InlineData(false, false)]
+    [InlineData(true, false)]
+    [InlineData(false, true)]
+    public void ScreenRegionGivesThePictureOfTheRegionOrNoneOnCancel(bool cancel, bool hideWindows)
     {
+        using var _ = hideWindows ? RpaFeatureManagerCollection.Use("""{"DisableHidingOfTheWindowOnSnippingTool": true}""") : null;
         Locator.CurrentMutable.RegisterConstant<IVirtualScreen>(new FakeScreen());
         Open();
 
@@ -300,9 +302,9 @@ public class StepPropertyEditorTests : IDisposable
         Editor("Text").ViewModel!.HideWindowInteraction.Handle(Unit.Default).Subscribe(h => hidden = h);
         Settle();
 
-        Assert.Equal(!flag, _window.IsVisible);
+        Assert.Equal(flag ? WindowState.Minimized : WindowState.Normal, _window.WindowState);
         hidden!.Dispose();
-        Assert.True(_window.IsVisible);
+        Assert.Equal(WindowState.Normal, _window.WindowState);
     }
 
     [AvaloniaTheory]
