@@ -63,7 +63,9 @@ public class NugetManagerTests
         Assert.Equal(["1.1.0", "1.0.0"], project.Get<ComboBox>("cmbVersions").Items.OfType<VersionInfo>().Select(v => v.Version.ToNormalizedString()));
         Assert.Equal("Stub.Alpha author", project.Get<TextBlock>("tbAuthors").Text);
         Assert.Equal("MIT", project.Get<TextBlock>("tbLicense").Text);
-        Assert.Equal("https://example.org/Stub.Alpha", project.Get<studio::Studio.Controls.HyperLink>("linkProject").Url);
+        var link = project.Get<studio::Studio.Controls.HyperLink>("linkProject");
+        await Until(() => link.IsAttachedToVisualTree() && link.Bounds.Width > 0, "project link shown");
+        Assert.Equal(("https://example.org/Stub.Alpha", "https://example.org/Stub.Alpha"), (link.Text, link.Url));
         Assert.Equal("stub", project.Get<TextBlock>("tbTags").Text);
         var group = project.Get<TreeView>("DependenciesTree").Items.OfType<PackageDependencyModel>().Single();
         Assert.Equal("net10.0", group.FrameworkName);
