@@ -4,6 +4,8 @@ using Avalonia;
 using Avalonia.Controls;
 using Avalonia.LogicalTree;
 using Avalonia.Threading;
+using Microsoft.CodeAnalysis;
+using Microsoft.CodeAnalysis.CSharp;
 using NuGet.Protocol.Core.Types;
 using NuGet.Frameworks;
 using NuGet.Packaging;
@@ -80,6 +82,41 @@ public sealed class StudioProject : IDisposable
         System.IO.Directory.CreateDirectory(Source);
         using var stream = File.Create(Path.Combine(Source, $"{id}.{version}.nupkg"));
         builder.Save(stream);
+    }
+
+    /// <summary>
+    /// Writes a package of activities into the source: an assembly of the given classes in the
+    /// namespace of the package's id, built against the engine and the dependency's version 1.0.0.
+    /// </summary>
+    public void AddActivityPackage(string id, string version, string classes, string? dependsOn = null)
+    {
+        string Assembly(string name, string v) => Path.Combine(Root, "bin", $"{name}.{v}", name + ".dll");
+        var references = ((string)AppContext.GetData("TRUSTED_PLATFORM_ASSEMBLIES")!).Split(Path.PathSeparator)
+            .Concat(dependsOn is null ? [] : [Assembly(dependsOn, "1.0.0")]).Select(path => MetadataReference.CreateFromFile(path));
+        var source = $"[assembly: System.Reflection.AssemblyVersion(\"{version}\")] namespace {id}; {classes}";
+        System.IO.Directory.CreateDirectory(Path.GetDirectoryName(Assembly(id, version))!);
+        var result = CSharpCompilation.Create(id, [CSharpSyntaxTree.ParseText(source)], references,
+            new CSharpCompilationOptions(OutputKind.DynamicallyLinkedLibrary)).Emit(Assembly(id, version));
+        if (!result.Success)
+            throw new InvalidOperationException(string.Join(Environment.NewLine, result.Diagnostics));
+        AddPackage(id, version, dependsOn: dependsOn, assembly: Assembly(id, version));
+    }
+
+    /// <summary>
+    /// Writes the script Main.xml with one step of each activity (full type name); gives its path.
+    /// </summary>
+    public string WriteScript(params string[] activities)
+    {
+        var path = Path.Combine(Directory, "Main.xml");
+        var steps = string.Concat(activities.Select((a, i) => $"""
+            <AbstractStep z:Id="s{i}" i:type="ExecutedStep"><Childs /><Parent z:Ref="root" /><PropertyValues /><_activityFullName>{a}</_activityFullName></AbstractStep>
+            """));
+        File.WriteAllText(path, $"""
+            <Script xmlns:i="http://www.w3.org/2001/XMLSchema-instance" xmlns:z="http://schemas.microsoft.com/2003/10/Serialization/" xmlns="http://schemas.datacontract.org/2004/07/VALVINOR.Logic">
+              <Logic z:Id="root" i:type="RootStep"><Childs>{steps}</Childs><PropertyValues /></Logic>
+            </Script>
+            """);
+        return path;
     }
 
     public void WritePackagesConfig(params (string Id, string Version)[] packages)
