@@ -88,26 +88,29 @@ public class NugetManagerTests
         Assert.True(project.Get<Button>("btnUpdate").IsVisible);
         Assert.False(project.Get<Button>("btnInstall").IsVisible);
         Click(project.View, "btnUpdate");
+        Click(await project.DialogAsync(), "btnAccept");
         await Until(() => project.ReadPackagesConfig().Contains("version=\"1.1.0\""), "updated");
         Assert.True(Directory.Exists(PackageFolder(project, "Stub.Alpha", "1.1.0")));
         Assert.False(Directory.Exists(PackageFolder(project, "Stub.Alpha", "1.0.0")));
+        Assert.True(Directory.Exists(PackageFolder(project, "Stub.Beta", "1.0.0")));
     }
 
     [AvaloniaTheory]
     [InlineData("btnAccept", true)]
     [InlineData("btnDecline", false)]
-    public async Task Install_OfAPackageThatAsksForItsLicence_GoesOnOnlyWhenAccepted(string answer, bool installed)
+    public async Task Install_OfAPackageWhoseDependencyAsksForItsLicence_GoesOnOnlyWhenAccepted(string answer, bool installed)
     {
         using var project = WithPackages();
         await project.OpenAsync();
-        await project.SelectAsync("Stub.Beta");
+        await project.SelectAsync("Stub.Alpha", "1.1.0");
         Click(project.View, "btnInstall");
         var dialog = Assert.IsType<NugetLicenseConfirmView>(await project.DialogAsync());
         Assert.Equal("Stub.Beta", dialog.ViewModel!.LicenseConfirmModels.Single().Id);
         Click(dialog, answer);
         await Until(() => !project.ViewModel.IsLoading && project.View.OwnedWindows.Count == 0, "closed");
         await Until(() => Directory.Exists(PackageFolder(project, "Stub.Beta", "1.0.0")) == installed, "install " + installed);
-        Assert.Equal(installed, project.ReadPackagesConfig().Contains("Stub.Beta"));
+        Assert.Equal(installed, Directory.Exists(PackageFolder(project, "Stub.Alpha", "1.1.0")));
+        Assert.Equal((installed, installed), (project.ReadPackagesConfig().Contains("Stub.Alpha"), project.ReadPackagesConfig().Contains("Stub.Beta")));
     }
 
     [AvaloniaTheory]

@@ -51,6 +51,25 @@ public class StudioStartTests
     }
 
     [AvaloniaFact]
+    public async Task Install_OfAPackageWithADependency_BringsItsLowestVersion_AndTheDependentsActivitiesResolve()
+    {
+        using var project = new StudioProject();
+        project.AddActivityPackage("Deps.Greetings", "1.0.0", Greet);
+        project.AddActivityPackage("Deps.Greetings", "1.1.0", Greet + Farewell);
+        project.AddActivityPackage("Deps.WithDep", "0.3.0", "[VALVINOR.Core.Attributes.ScreenName(\"Wave\")] public class Wave : Deps.Greetings.Greet { }", dependsOn: "Deps.Greetings");
+
+        var window = await StartAsync(project, project.WriteScript("Deps.WithDep.Wave"), steps: 1);
+        await project.SelectAsync("Deps.WithDep");
+        Click(project.View, "btnInstall");
+
+        await Until(() => window.ViewModel!.Steps.Single() is ExecutableStep, "resolved step");
+        Assert.Contains("id=\"Deps.Greetings\" version=\"1.0.0\"", project.ReadPackagesConfig());
+        Assert.Contains("id=\"Deps.WithDep\" version=\"0.3.0\"", project.ReadPackagesConfig());
+        Assert.True(Directory.Exists(PackageFolder(project, "Deps.Greetings", "1.0.0")));
+        window.Close();
+    }
+
+    [AvaloniaFact]
     public async Task Update_MakesTheNewVersionsActivitiesKnownAtOnce()
     {
         using var project = new StudioProject();

@@ -1,5 +1,6 @@
 using NuGet.Common;
 using NuGet.Configuration;
+using NuGet.Frameworks;
 using NuGet.Packaging.Core;
 using NuGet.Protocol;
 using NuGet.Protocol.Core.Types;
@@ -369,8 +370,9 @@ public class NugetManagerViewModel : ReactiveObject
     }
 
     /// <summary>
-    /// Installs or updates the selected package at the chosen version: asks first when that version
-    /// is installed already, and asks for the licence when the package requires it.
+    /// Installs or updates the selected package at the chosen version with the dependencies it
+    /// needs: asks first when that version is installed already, and asks for the licences of those
+    /// packages that require it.
     /// </summary>
     private async Task DownloadPackageAsync()
     {
@@ -383,17 +385,23 @@ public class NugetManagerViewModel : ReactiveObject
             && !await HandleOrSkip(ErrorDuplicateInstallInteraction, Unit.Default))
             return;
 
-        if (_selectedMetadata is { RequireLicenseAcceptance: true } metadata
-            && !await HandleOrSkip(ConfirmLicensesInteraction, new List<NugetLicenseConfirmModel> { new(metadata) }))
-            return;
-
         IsLoading = true;
         LoadingMessage = string.Format(UIElements.NugetManagerWindow_Loading_Install, identity);
         try
         {
-            await InstallAsync(repository, identity, installed);
-            if (installed is null || installed.Version != identity.Version)
-                _packages.WriteEntry(identity, installed);
+            var packages = new List<IPackageSearchMetadata> { _selectedMetadata ?? PackageSearchMetadataBuilder.FromIdentity(identity).Build() };
+            await AddDependenciesAsync(repository, packages[0], packages);
+            var licenses = packages.Where(p => p.RequireLicenseAcceptance).Select(p => new NugetLicenseConfirmModel(p)).ToList();
+            if (licenses.Count > 0 && !await HandleOrSkip(ConfirmLicensesInteraction, licenses))
+                return;
+
+            foreach (var package in packages.Select(p => p.Identity))
+            {
+                var replaced = _packages.FindInstalled(package.Id);
+                await InstallAsync(repository, package, replaced);
+                if (replaced is null || replaced.Version != package.Version)
+                    _packages.WriteEntry(package, replaced);
+            }
             LoadActivities(isRestoreError: false);
             await RefreshAsync(model);
         }
@@ -404,6 +412,28 @@ public class NugetManagerViewModel : ReactiveObject
         finally
         {
             IsLoading = false;
+        }
+    }
+
+    /// <summary>
+    /// Adds the dependencies that the package lists for the project's framework, as NuGet does for
+    /// packages.config: one installed in a version within its range stays, else the lowest version
+    /// of the source within the range comes, with its own dependencies.
+    /// </summary>
+    private async Task AddDependenciesAsync(SourceRepository repository, IPackageSearchMetadata metadata, List<IPackageSearchMetadata> packages)
+    {
+        var group = NuGetFrameworkUtility.GetNearest(metadata.DependencySets, ProjectPackages.TargetFramework, g => g.TargetFramework);
+        foreach (var dependency in group?.Packages ?? Enumerable.Empty<PackageDependency>())
+        {
+            if (_packages.FindInstalled(dependency.Id) is { } installed && dependency.VersionRange.Satisfies(installed.Version)
+                || packages.Any(p => string.Equals(p.Identity.Id, dependency.Id, StringComparison.OrdinalIgnoreCase)))
+                continue;
+            var resource = await repository.GetResourceAsync<PackageMetadataResource>();
+            var versions = await resource.GetMetadataAsync(dependency.Id, includePrerelease: true, includeUnlisted: false, _cache, NullLogger.Instance, CancellationToken.None);
+            var lowest = versions.Where(v => dependency.VersionRange.Satisfies(v.Identity.Version)).MinBy(v => v.Identity.Version)
+                ?? throw new InvalidOperationException($"{dependency} is not in {repository.PackageSource.Source}.");
+            packages.Add(lowest);
+            await AddDependenciesAsync(repository, lowest, packages);
         }
     }
 
