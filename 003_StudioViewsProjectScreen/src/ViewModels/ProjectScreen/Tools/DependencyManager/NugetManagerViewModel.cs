@@ -395,7 +395,8 @@ public class NugetManagerViewModel : ReactiveObject
             if (licenses.Count > 0 && !await HandleOrSkip(ConfirmLicensesInteraction, licenses))
                 return;
 
-            foreach (var package in packages.Select(p => p.Identity))
+            // Dependencies first, so the package is written after what it needs.
+            foreach (var package in packages.Select(p => p.Identity).Reverse())
             {
                 var replaced = _packages.FindInstalled(package.Id);
                 await InstallAsync(repository, package, replaced);
