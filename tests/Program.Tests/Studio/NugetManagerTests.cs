@@ -203,7 +203,7 @@ public class NugetManagerTests
     [AvaloniaFact]
     public async Task Error_ASourceThatCantBeReadShowsTheError_AndRetrySearchSearchesAgain()
     {
-        using var project = new StudioProject(source: Path.Combine(Path.GetTempPath(), "no-such-source-" + Guid.NewGuid()));
+        using var project = new StudioProject(source: "no-such-source");
         await project.OpenAsync();
         var box = await project.DialogAsync();
         Assert.True(project.Get<Button>("btnRetrySearch").IsVisible);

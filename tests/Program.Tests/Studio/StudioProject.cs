@@ -28,7 +28,7 @@ public sealed class StudioProject : IDisposable
         EnsureStudioResources();
         Root = System.IO.Directory.CreateTempSubdirectory("studio-").FullName;
         Directory = Path.Combine(Root, "project");
-        Source = source ?? Path.Combine(Root, "source");
+        Source = Path.Combine(Root, source ?? "source");
         System.IO.Directory.CreateDirectory(Directory);
         File.WriteAllText(Path.Combine(Directory, "NuGet.Config"), $"""
             <?xml version="1.0" encoding="utf-8"?>
