@@ -34,6 +34,7 @@ public sealed class XPathNodeViewModel : ActivatableViewModel
             .Select(attributes => attributes.AsObservableChangeSet())
             .Switch()
                 .Transform(attribute => new XPathAttributeViewModel(attribute, _applicationOptions))
+                .AutoRefreshOnObservable(a => a.WhenAnyValue(x => x.IsEnabled).DistinctUntilChanged().Skip(1))
                 .Sort(SortExpressionComparer<XPathAttributeViewModel>
                     .Descending(a => a.IsEnabled))
                 .Bind(out _attributes);

@@ -457,7 +457,7 @@ public sealed partial class ScraperViewModel : ActivatableViewModel
         }
         else
         {
-            if (_visualProviders is null)
+            if (_visualProviders.Count == 0)
             {
                 CreateVisualProviders();
             }

@@ -100,6 +100,18 @@ public class ScraperJobsTests
     }
 
     [AvaloniaFact]
+    public async Task Column_BeforeAnyStructureTakesTheStartupProviderAndShowsItsError()
+    {
+        using var session = new RecorderSession();
+
+        session.ViewModel.SelectColumnCommand.Execute().Subscribe();
+        session.Pick("");
+
+        await RecorderSession.Until(() => session.Owned<ErrorMessageWindow>() is not null);
+        Assert.Equal("The first element of the column could not be picked", session.Owned<ErrorMessageWindow>()!.errorTitle.Text);
+    }
+
+    [AvaloniaFact]
     public async Task NextPage_ThePickedElementIsKept()
     {
         using var session = new RecorderSession();
