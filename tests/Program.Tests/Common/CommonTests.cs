@@ -14,7 +14,7 @@ public class JsonTests
     [Fact]
     public void ChainedLookUpsAndTryMethodsTolerateMissingAndOtherKinds()
     {
-        using var json = new JsonObject("""{"a": {"b": 3, "s": "x", "f": true, "n": null, "d": 3.5}, "arr": [1]}""");
+        using var json = new JsonObject("""{"a": {"b": 3, "s": "x", "f": true, "n": null, "d": 3.5, "t": "2026-12-14T08:00:00"}, "arr": [1]}""");
 
         Assert.Equal(3, json["a"]["b"].GetInt32());
         Assert.True(json["a"]["b"].TryGetInt32(out var i) && i == 3);
@@ -26,6 +26,8 @@ public class JsonTests
         Assert.False(json["a"]["b"].TryGetString(out _));
         Assert.False(json["a"]["s"].TryGetBoolean(out _));
         Assert.True(json["a"]["f"].TryGetBoolean(out var f) && f);
+        Assert.True(json["a"]["t"].TryGetDateTime(out var t) && t == new DateTime(2026, 12, 14, 8, 0, 0));
+        Assert.False(json["a"]["b"].TryGetDateTime(out _));
         Assert.False(json["missing"]["b"]["c"].TryGetInt32(out _));
         Assert.Equal(string.Empty, json["arr"]["x"].ToString());
         Assert.Equal("\"x\"", json["a"]["s"].ToString());
@@ -117,7 +119,7 @@ public class StringExtensionsTests
         Assert.True("ABC".ContainsIgnoreCase("b"));
         Assert.Equal("ab", "a/b".ReplaceInvalidFileNameChars(null));
         Assert.Equal("a_b_c", "a/b c".ReplaceInvalidFileNameChars('_', whitespaceToo: true));
-        Assert.Null("".ReplaceInvalidFileNameChars('_'));
+        Assert.Equal("", "".ReplaceInvalidFileNameChars('_'));
     }
 }
 

@@ -61,11 +61,15 @@ public class FeatureFlagTests : IDisposable
     }
 
     [Fact]
-    public void NoFileLeavesEveryFlagOff()
+    public void NoFileOrOnlyAnEmptyOneLeavesEveryFlagOff()
     {
         var manager = new FeatureManager<Features>([Path.Combine(_dir, "missing.json")], launchedAssembly: typeof(FeatureFlagTests).Assembly);
         manager.LoadFlags();
         Assert.All(FeatureManager<Features>.AllowedFlags, f => Assert.False(manager.IsEnabled(f)));
+
+        var empty = new FeatureManager<Features>([Write("empty.json", "")], launchedAssembly: typeof(FeatureFlagTests).Assembly);
+        empty.LoadFlags();
+        Assert.All(FeatureManager<Features>.AllowedFlags, f => Assert.False(empty.IsEnabled(f)));
     }
 
     [Theory]

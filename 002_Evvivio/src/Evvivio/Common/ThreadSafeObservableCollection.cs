@@ -39,9 +39,17 @@ public sealed class ThreadSafeObservableCollection<T> : IList<T>, IReadOnlyList<
 
     int IList.Add(object value)
     {
-        Add((T)value);
-        // The returned index assumes Add appended the item at the end.
-        return Count - 1;
+        // The write lock spans the add and the count, so no other writer moves the item between them.
+        _rwLock.EnterWriteLock();
+        try
+        {
+            Add((T)value);
+            return Count - 1;
+        }
+        finally
+        {
+            _rwLock.ExitWriteLock();
+        }
     }
 
     /// <summary>
@@ -305,7 +313,7 @@ public sealed class ThreadSafeObservableCollection<T> : IList<T>, IReadOnlyList<
 
     bool IList.IsFixedSize => ((IList)_items).IsFixedSize;
 
-    bool IList.IsReadOnly => ((IList)_items).IsFixedSize;
+    bool IList.IsReadOnly => ((IList)_items).IsReadOnly;
 
     object IList.this[int index]
     {

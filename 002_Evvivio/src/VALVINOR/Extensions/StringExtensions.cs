@@ -47,9 +47,9 @@ public static class StringExtensions
     [return: NotNullIfNotNull(nameof(value))]
     public static string ReplaceInvalidFileNameChars(this string value, char? replacementChar, bool whitespaceToo = false)
     {
-        // Empty input returns null as well as null input.
+        // Null and empty input come back as they are.
         if (value.IsNullOrEmpty())
-            return null;
+            return value;
 
         var invalidChars = Path.GetInvalidFileNameChars();
         var result = new List<char>(value.Length);

@@ -63,7 +63,7 @@ public class FeatureManager<T> : IFeatureManager<T>
                     .EnumerateObject()
                     .Cast<JsonProperty>()
             )
-            .Aggregate(MergeProperties)
+            .Aggregate(Enumerable.Empty<JsonProperty>(), MergeProperties)
         ;
         // Keys that don't parse as a member of T are ignored in GetFlags.
         foreach (var sf in GetFlags(flags))

@@ -66,7 +66,7 @@ public class JsonElementWrapper
     public bool TryGetDateTime(out DateTime value)
     {
         value = default;
-        return _element is JsonElement element && element.TryGetDateTime(out value);
+        return _element is JsonElement element && element.ValueKind == JsonValueKind.String && element.TryGetDateTime(out value);
     }
 
     public bool TryGetDecimal(out decimal value)
