@@ -19,5 +19,6 @@ public enum Icon
 {
     None,
     Success,
-    Error
+    Error,
+    Question
 }

@@ -253,7 +253,10 @@ internal static class StepPropertyViewExtensions
         var property = stepPropertyValue.Property;
         if (property.Type.Equals(typeof(ExpressionArguments)))
         {
-            stepPropertyValue.Value ??= new ExpressionArguments();
+            if (stepPropertyValue.Value is not ExpressionArguments)
+            {
+                stepPropertyValue.Value = new ExpressionArguments();
+            }
 
             // Only the step's "FilePath" argument is used. Its expression text is turned into a
             // plain path for the import editor.
@@ -358,7 +361,7 @@ internal static class StepPropertyViewExtensions
             ////default
             window.Title = stepPropertyValue.PropertyName;
 
-            var viewModel = PropertyEditorScreenViewModel.CreateExpressionOrXPathEditor(stepPropertyValue, step, scriptDocument, scriptDocument.ContextManager);
+            var viewModel = PropertyEditorScreenViewModel.CreateExpressionOrXPathEditor(stepPropertyValue, step, scriptDocument, scriptDocument?.ContextManager);
             window.Content = new PropertyEditorScreenView() { ViewModel = viewModel };
         }
 

@@ -168,6 +168,17 @@ public class StepPropertyEditorTests : IDisposable
         Assert.Equal(property switch { "Training" => "data.csv", "Text" => "1 + 1", _ => (object)1 }, edited);
     }
 
+    [AvaloniaFact]
+    public void ArgumentsEditorOpensOverAValueOfAnotherTypeWithArgumentsOfItsOwn()
+    {
+        Open(step => step.PropertyValues.Single(v => v.PropertyName == "Arguments").Value = "x");
+
+        var value = Edit("Arguments");
+
+        Assert.IsType<ExpressionArgumentsEditorView>(Dialog().Content);
+        Assert.Empty(Assert.IsType<ExpressionArguments>(value.Value));
+    }
+
     [AvaloniaTheory]
     [InlineData(true)]
     [InlineData(false)]

@@ -141,8 +141,14 @@ public partial class NugetManagerView : ReactiveWindow<NugetManagerViewModel>
                 .SelectMany(offset =>Observable.FromAsync(async () =>
                 {
                     _isLoadingInProgress = true;
-                    await NugetListScrollChangedAsync(offset.Y);
-                    _isLoadingInProgress = false;
+                    try
+                    {
+                        await NugetListScrollChangedAsync(offset.Y);
+                    }
+                    finally
+                    {
+                        _isLoadingInProgress = false;
+                    }
                 })).Subscribe().DisposeWith(d);
             // The detail bindings share the activation disposable, so they are released together
             // with the ones above.
@@ -220,7 +226,7 @@ public partial class NugetManagerView : ReactiveWindow<NugetManagerViewModel>
         {
             var result = await MessageBoxes.ShowAsync(this.GetWindow(),
                 UIElements.DependencyManager_Dependency_AlreadyInstall_Message,
-                UIElements.DependencyManager_Dependency_AlreadyInstall_Title, ButtonEnum.YesNo, MsBox.Avalonia.Enums.Icon.Success);
+                UIElements.DependencyManager_Dependency_AlreadyInstall_Title, ButtonEnum.YesNo, MsBox.Avalonia.Enums.Icon.Question);
             context.SetOutput(result == ButtonResult.Yes);
         }, RxApp.MainThreadScheduler);
     }
