@@ -41,6 +41,8 @@ public class Router : IRouter
                 TabIds = []
             };
 
+            // Another thread may have deleted the instance since CreateInstance let the lock go.
+            _routes.TryAdd(instanceId, []);
             _routes[instanceId].Add(socketInfo);
         }
     }
@@ -93,12 +95,12 @@ public class Router : IRouter
         {
             foreach (var route in _routes)
             {
-                var socketInfo = route.Value.FirstOrDefault(x => x.SocketId == socketId);
-                if (socketInfo != null)
+                // The same socket can be bound to an instance more than once; every entry goes.
+                if (route.Value.Any(x => x.SocketId == socketId))
                 {
                     using (_lock.GetWriteLock())
                     {
-                        _routes[route.Key].Remove(socketInfo);
+                        _routes[route.Key].RemoveWhere(x => x.SocketId == socketId);
                     }
                 }
             }
@@ -187,8 +189,11 @@ public class Router : IRouter
 
     public ICollection<string> GetInstanceIds()
     {
-        var collection = _routes.Keys.ToList();
-        return collection;
+        using (_lock.GetReadLock())
+        {
+            var collection = _routes.Keys.ToList();
+            return collection;
+        }
     }
 
     public void ChangeInstance(string oldInstance, string newInstance)

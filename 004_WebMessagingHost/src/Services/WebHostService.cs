@@ -53,7 +53,14 @@ public class WebHostService : IHostedService
         _webSocketServer.OnMessageReceived += (s, e) => SocketServer_OnMessageReceived(s, e);
         _webSocketServer.OnInstanceMessageReceived += (s, e) => SocketServer_OnMessageInstanceReceived(s, e);
         _webSocketServer.OnDisconnect += (s, e) => SocketServer_OnDisconnect(s, e);
-        _ = Task.Run(() => _webSocketServer.StartServerAsync(), cancellationToken);
+        // The server listens before its first wait for a connection, so one that could not listen (its port in
+        // use, say) has failed already, and the host does not start.
+        var server = _webSocketServer.StartServerAsync();
+        if (server.IsFaulted)
+        {
+            await server;
+        }
+
         _logger.LogInformation("WebHost started.");
     }
 

@@ -20,13 +20,15 @@ internal sealed class RelayService : IAsyncDisposable
     private IHost _host = null!;
     private int _port;
 
-    public static async Task<RelayService> StartAsync()
+    /// <param name="busy">A listener that holds the port, left listening</param>
+    public static async Task<RelayService> StartAsync(TcpListener? busy = null)
     {
         var service = new RelayService();
-        var listener = new TcpListener(IPAddress.Loopback, 0);
+        var listener = busy ?? new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
         service._port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
+        if (busy is null)
+            listener.Stop();
         File.WriteAllText(Path.Combine(service._contentRoot, "appsettings.json"),
             $$"""{"WebSocketServer": {"Host": "127.0.0.1", "Port": {{service._port}} } }""");
 
@@ -34,7 +36,16 @@ internal sealed class RelayService : IAsyncDisposable
         builder.Logging.ClearProviders();
         builder.Services.AddWebMessagingHost();
         service._host = builder.Build();
-        await service._host.StartAsync();
+        try
+        {
+            await service._host.StartAsync();
+        }
+        catch
+        {
+            await service.DisposeAsync();
+            throw;
+        }
+
         return service;
     }
 

@@ -20,6 +20,7 @@ public class RouterTests
 
         Assert.Equal(["robot-1", "robot-2"], router.GetInstanceIdsFromSocket("socket-a").Order());
         Assert.Equal(["socket-a", "socket-b"], router.GetSocketIds("robot-2").Order());
+        router.AddSocket("robot-2", "socket-a");
 
         router.RemoveSocket("socket-a");
 

@@ -25,6 +25,15 @@ public class WebMessagingHostTests
     }
 
     [Fact]
+    public async Task AnAddressInUseStopsTheStart()
+    {
+        using var busy = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+
+        await Assert.ThrowsAsync<System.Net.HttpListenerException>(() => StartAsync(busy));
+        busy.Stop();
+    }
+
+    [Fact]
     public async Task CreateInstanceIsAnsweredOk()
     {
         await using var service = await StartAsync();
