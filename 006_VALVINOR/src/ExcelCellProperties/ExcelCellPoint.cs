@@ -128,7 +128,7 @@ namespace ExcelCellProperties
             return $"{GetExcelColumnName(Column)}{Row}";
         }
 
-        [GeneratedRegex("[a-z]", RegexOptions.IgnoreCase)]
+        [GeneratedRegex("^[a-z]+$", RegexOptions.IgnoreCase)]
         private static partial Regex GetEnglishLettersRegex();
         #endregion
     }

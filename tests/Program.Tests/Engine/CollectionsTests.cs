@@ -23,6 +23,7 @@ public class CollectionsTests
         var clone = DataContractObjectCloner.Clone(collection);
 
         Assert.Same(collection[" step1"], collection[0]);
+        Assert.True(collection.ContainsKey(" step1 ") && collection.TryGetValue(" STEP1", out var found) && found == collection[0]);
         var snapshot = clone["STEP1"];
         Assert.Equal(5, snapshot["Total"]);
         Assert.Equal("five", snapshot["total"]);
@@ -93,17 +94,21 @@ public class CollectionsTests
     }
 
     [Fact]
-    public void Argument_error_strings_work_after_deserialization()
+    public void Argument_error_strings_notify_on_made_loaded_and_cloned_items_each_of_their_own()
     {
-        var item = DataContractObjectCloner.Clone(new ArgumentItem { ArgumentName = "a" });
-        var changed = new List<string>();
-        item.PropertyChanged += (_, e) => changed.Add(e.PropertyName);
+        var made = new ArgumentItem { ArgumentName = "a" };
+        foreach (var item in new[] { made, DataContractObjectCloner.Clone(made), (ArgumentItem)made.Clone() })
+        {
+            var changed = new List<string>();
+            item.PropertyChanged += (_, e) => changed.Add(e.PropertyName);
 
-        item.NameErrors.Add("bad name");
-        item.ValueErrors.Add("bad value");
+            item.NameErrors.Add("bad name");
+            item.ValueErrors.Add("bad value");
 
-        Assert.Equal("bad name" + Environment.NewLine, item.NameErrorString);
-        Assert.True(item.HaveNameErrors && item.HaveValueErrors);
-        Assert.Equal(new[] { "HaveNameErrors", "NameErrorString", "HaveValueErrors", "ValueErrorString" }, changed);
+            Assert.Equal("bad name" + Environment.NewLine, item.NameErrorString);
+            Assert.True(item.HaveNameErrors && item.HaveValueErrors);
+            Assert.Equal(new[] { "HaveNameErrors", "NameErrorString", "HaveValueErrors", "ValueErrorString" }, changed);
+        }
+        Assert.Single(made.NameErrors);
     }
 }

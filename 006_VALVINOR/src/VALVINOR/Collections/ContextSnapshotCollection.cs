@@ -65,11 +65,11 @@ public sealed partial class ContextSnapshotCollection : IContextSnapshotCollecti
 
     /// <inheritdoc/>
     public bool ContainsKey(string key)
-        => _dictionary.ContainsKey(key);
+        => _dictionary.ContainsKey(key?.Trim());
 
     /// <inheritdoc/>
     public bool TryGetValue(string key, [MaybeNullWhen(false)] out IContextSnapshot value)
-        => _dictionary.TryGetValue(key, out value);
+        => _dictionary.TryGetValue(key?.Trim(), out value);
 
     /// <inheritdoc/>
     public IEnumerator<KeyValuePair<string, IContextSnapshot>> GetEnumerator()

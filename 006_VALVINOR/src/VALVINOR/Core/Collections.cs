@@ -81,6 +81,15 @@ namespace VALVINOR.Core
     public class ArgumentItem : PropertyChangedCatcher, ICloneable, IDisposable, VALVINOR.Logic.IScriptExpression
     {
         /// <summary>
+        /// Подписывается на изменения коллекций ошибок; десериализация подписывается в OnDeserialized
+        /// </summary>
+        public ArgumentItem()
+        {
+            NameErrors.CollectionChanged += NameErrors_CollectionChanged;
+            ValueErrors.CollectionChanged += ValueErrors_CollectionChanged;
+        }
+
+        /// <summary>
         /// Имя аргумента
         /// </summary>
         [DataMember]
@@ -164,9 +173,14 @@ namespace VALVINOR.Core
         }
 
         /// <summary>
-        /// Клонирует объект
+        /// Клонирует объект; у копии свои, пустые коллекции ошибок
         /// </summary>
-        public object Clone() => this.MemberwiseClone();
+        public object Clone()
+        {
+            var clone = (ArgumentItem)this.MemberwiseClone();
+            clone.OnDeserialized(default);
+            return clone;
+        }
 
         /// <summary>
         /// Отписывается от событий изменения коллекций ошибок
