@@ -56,13 +56,14 @@ internal class Program
 			throw new PlatformNotSupportedException();
 		try
 		{
-			// Any of these flags anywhere in the arguments selects registration. The second
-			// argument is passed on with the executable path.
-			if (Array.Exists(args, x => x is "--register" or "--ffregister" or "--ghregister" or "--yaregister"))
+			// Any of these flags anywhere in the arguments selects registration. The argument after
+			// the flag is passed on with the executable path.
+			var registerIndex = Array.FindIndex(args, x => x is "--register" or "--ffregister" or "--ghregister" or "--yaregister");
+			if (registerIndex >= 0)
 			{
 				Logger.Trace("Proceed to register manifest");
 				GetManifestRegistrator()
-					.Register(Utils.AssemblyExecuteablePath(), args[1]);
+					.Register(Utils.AssemblyExecuteablePath(), args[registerIndex + 1]);
 				return;
 			}
 			else if (Array.Exists(args, x => x is "--unregister" or "--ffunregister" or "--ghunregister" or "--yaunregister"))

@@ -10,7 +10,7 @@ internal static class Utils
 
 	public static string AssemblyLoadDirectory()
 	{
-		return Directory.GetCurrentDirectory();
+		return Path.GetDirectoryName(typeof(Utils).Assembly.Location)!;
 	}
 
 	public static string AssemblyExecuteablePath()

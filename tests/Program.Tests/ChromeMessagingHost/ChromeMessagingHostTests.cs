@@ -151,6 +151,19 @@ public sealed class ChromeMessagingHostTests : IDisposable
         await stream.FlushAsync();
     }
 
+    /// <summary>Starts the Chrome host as the browser does and attaches the robot's JSON-RPC to its pipe.</summary>
+    private async Task<(Process Host, JsonRpc Rpc)> StartRelayAsync()
+    {
+        var host = Start(CopyHost("chrome"));
+        var user = Environment.UserName.Replace(@"\", "_").Replace("-", "_").Replace(".", "_");
+        // On Linux a pipe is the socket TEMP/CoreFxPipe_NAME, and a rooted name is taken as that path.
+        var socket = Path.Combine(_root, "tmp", $"CoreFxPipe_chromeMessagingPipe_{user}");
+        var pipe = new NamedPipeClientStream(".", socket, PipeDirection.InOut,
+            PipeOptions.Asynchronous | PipeOptions.CurrentUserOnly);
+        await pipe.ConnectAsync(30_000);
+        return (host, JsonRpc.Attach(pipe));
+    }
+
     /// <summary>
     /// Plays the browser that started the host (its stdin/stdout) and the robot on its pipe: pings,
     /// sends request over JSON-RPC, answers the framed message the host writes with reply, and
@@ -158,14 +171,8 @@ public sealed class ChromeMessagingHostTests : IDisposable
     /// </summary>
     private async Task<(string Pong, byte[] Frame, string Result)> RelayAsync(string request, string reply)
     {
-        var host = Start(CopyHost("chrome"));
-        var user = Environment.UserName.Replace(@"\", "_").Replace("-", "_").Replace(".", "_");
-        // On Linux a pipe is the socket TEMP/CoreFxPipe_NAME, and a rooted name is taken as that path.
-        var socket = Path.Combine(_root, "tmp", $"CoreFxPipe_chromeMessagingPipe_{user}");
-        await using var pipe = new NamedPipeClientStream(".", socket, PipeDirection.InOut,
-            PipeOptions.Asynchronous | PipeOptions.CurrentUserOnly);
-        await pipe.ConnectAsync(30_000);
-        using var rpc = JsonRpc.Attach(pipe);
+        var (host, rpc) = await StartRelayAsync();
+        using var _ = rpc;
 
         var pong = await rpc.InvokeAsync<string>("ExecuteFunctionAsync", "{\"function\":\"ping\"}");
         var call = rpc.InvokeAsync<string>("ExecuteFunctionAsync", request);
@@ -196,6 +203,39 @@ public sealed class ChromeMessagingHostTests : IDisposable
         Assert.Equal(new[] { (byte)length, (byte)(length >> 8), (byte)(length >> 16), (byte)(length >> 24) }, frame[..4]);
         Assert.Equal(length + 4, frame.Length);
         Assert.Equal($"{{\"data\":\"{text}{text}\"}}", result);
+    }
+
+    [Fact]
+    public async Task Relay_TakesCallsMadeAtOnceOneAfterTheOther()
+    {
+        var (host, rpc) = await StartRelayAsync();
+        using var _ = rpc;
+        var calls = new[] { "a", "b" }.Select(f => rpc.InvokeAsync<string>("ExecuteFunctionAsync", $"{{\"function\":\"{f}\"}}")).ToList();
+        Task Answer(byte[] frame) =>
+            WriteFrameAsync(host.StandardInput.BaseStream, $"{{\"reply\":\"{JsonNode.Parse(frame.AsSpan(4))!["function"]}\"}}");
+
+        var first = await ReadFrameAsync(host.StandardOutput.BaseStream).WaitAsync(TimeSpan.FromSeconds(30));
+        var second = ReadFrameAsync(host.StandardOutput.BaseStream);
+        // The other call's message waits until the first one's reply is read.
+        Assert.NotSame(second, await Task.WhenAny(second, Task.Delay(1000)));
+        await Answer(first);
+        await Answer(await second.WaitAsync(TimeSpan.FromSeconds(30)));
+
+        Assert.Equal(["{\"reply\":\"a\"}", "{\"reply\":\"b\"}"], await Task.WhenAll(calls).WaitAsync(TimeSpan.FromSeconds(30)));
+    }
+
+    [Fact]
+    public async Task Relay_EndsTheHostWhenTheBrowserClosesItsInputWhileACallWaits()
+    {
+        var (host, rpc) = await StartRelayAsync();
+        using var _ = rpc;
+        var call = rpc.InvokeAsync<string>("ExecuteFunctionAsync", "{\"function\":\"getTitle\"}");
+        await ReadFrameAsync(host.StandardOutput.BaseStream).WaitAsync(TimeSpan.FromSeconds(30));
+
+        host.StandardInput.Close();
+
+        Assert.True(host.WaitForExit(10_000));
+        Assert.Equal(0, host.ExitCode);
     }
 
     [Theory]

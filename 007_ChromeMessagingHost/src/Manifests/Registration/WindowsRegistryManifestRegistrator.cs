@@ -35,6 +35,6 @@ internal abstract class WindowsRegistryManifestRegistrator : ManifestRegistrator
             return;
         }
 
-        key.DeleteSubKey("");
+        Registry.CurrentUser.DeleteSubKey(RegistryKeyPath);
     }
 }

@@ -75,14 +75,19 @@ public abstract class ClientMessageReceiver : IClientMessageReceiver
 	}
 
 	/// <summary>
-	/// Read may return fewer bytes than requested, so it is repeated until the buffer is full.
+	/// Read may return fewer bytes than requested, so it is repeated until the buffer is full, or
+	/// until the end of the stream (the browser closed it): then a message's length reads as 0 and
+	/// ReadData gives null.
 	/// </summary>
 	internal static void ReadStream(Stream stream, Span<byte> buffer)
 	{
 		var read = 0;
 		while (read < buffer.Length)
 		{
-			read += stream.Read(buffer[read..]);
+			var count = stream.Read(buffer[read..]);
+			if (count == 0)
+				break;
+			read += count;
 		}
 	}
 

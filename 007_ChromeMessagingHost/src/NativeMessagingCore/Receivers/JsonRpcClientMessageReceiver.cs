@@ -11,6 +11,11 @@ namespace ChromeMessagingHost.NativeMessagingCore.Receivers;
 public class JsonRpcClientMessageReceiver : ClientMessageReceiver
 {
 	/// <summary>
+	/// The RPC layer runs calls at once; one at a time writes its message and reads its reply.
+	/// </summary>
+	private readonly SemaphoreSlim _browserLock = new(1, 1);
+
+	/// <summary>
 	/// Attaches this object as the RPC target, so clients can call ExecuteFunctionAsync. It returns
 	/// once the connection completes.
 	/// </summary>
@@ -31,9 +36,18 @@ public class JsonRpcClientMessageReceiver : ClientMessageReceiver
 
 		// Requests and replies are strictly paired: after each message written to stdout, the next
 		// message on stdin is taken as its reply.
-		await SendData(message);
+		JObject chromeMessage;
+		await _browserLock.WaitAsync(cancellationToken);
+		try
+		{
+			await SendData(message);
 
-		var chromeMessage = ReadData();
+			chromeMessage = ReadData();
+		}
+		finally
+		{
+			_browserLock.Release();
+		}
 		if (chromeMessage == null)
 		{
 			Logger.Debug("ChromeMessage is null");
