@@ -26,6 +26,9 @@ public class EngineTests
         Assert.Equal("items", loaded.Name);
         Assert.Equal(typeof(List<string>), loaded.Type);
         Assert.Null(loaded.Value);
+
+        variable.Value = null;
+        Assert.Equal(typeof(List<string>), variable.Type);
     }
 
     [Fact]

@@ -108,6 +108,8 @@ public class FileSaverTests : IDisposable
         Assert.Equal("1", Assert.Single(saver.ReadParametrs(out _)).DefaultValueExpression);
         Assert.Equal("input", Assert.Single(saver.ReadParametersFromFile(path)).Name);
         Assert.Empty(saver.ReadParametersFromFile(System.IO.Path.Combine(_dir, "none.xml")));
+        Assert.Empty(new FileSaver(System.IO.Path.Combine(_dir, "none.xml")).ReadParametrs(out var error));
+        Assert.IsType<FileNotFoundException>(error);
         // The container's child comes first: Childs is written before the container's own name.
         Assert.Equal(new[] { typeof(SampleActivity).FullName, typeof(SampleActivity).FullName, typeof(ContainerActivity).FullName },
             saver.ReadActivities(out _));

@@ -73,8 +73,9 @@ public class Variable : PropertyChangedCatcher, IDisposable, IScriptVariable
                 return;
             _value = value;
             RaisePropertyChanged();
-            // Type follows the runtime type of the value, e.g. assigning 5 makes Type Int32.
-            Type = _value!.GetType();
+            // Type follows the runtime type of the value, e.g. assigning 5 makes Type Int32; null
+            // has none, so the type stays.
+            Type = _value?.GetType() ?? Type;
         }
     }
 
@@ -138,7 +139,12 @@ public class Variable : PropertyChangedCatcher, IDisposable, IScriptVariable
             if (Equals(NameErrors, value))
                 return;
 
+            // The handler moves to the new collection, so its changes refresh the bindings.
+            if (nameErrors is not null)
+                nameErrors.CollectionChanged -= NameErrors_CollectionChanged;
             nameErrors = value;
+            if (nameErrors is not null)
+                nameErrors.CollectionChanged += NameErrors_CollectionChanged;
 
             RaisePropertyChanged(nameof(HaveNameErrors));
             RaisePropertyChanged(nameof(NameErrorString));
@@ -154,7 +160,11 @@ public class Variable : PropertyChangedCatcher, IDisposable, IScriptVariable
             if (Equals(DefaultValueErrors, value))
                 return;
 
+            if (defaultValueErrors is not null)
+                defaultValueErrors.CollectionChanged -= DefaultValueErrors_CollectionChanged;
             defaultValueErrors = value;
+            if (defaultValueErrors is not null)
+                defaultValueErrors.CollectionChanged += DefaultValueErrors_CollectionChanged;
 
             RaisePropertyChanged(nameof(HaveDefaultValueErrors));
             RaisePropertyChanged(nameof(DefaultValueErrorString));
@@ -222,12 +232,9 @@ public class Variable : PropertyChangedCatcher, IDisposable, IScriptVariable
     internal void OnDeserialized(StreamingContext context)
     {
         // Fresh empty collections replace the null fields, so error lists never survive a save and
-        // load. The setters notify the derived error properties.
+        // load. The setters notify the derived error properties and attach the handlers.
         NameErrors = new ObservableCollection<string>();
         DefaultValueErrors = new ObservableCollection<string>();
-
-        NameErrors.CollectionChanged += NameErrors_CollectionChanged;
-        DefaultValueErrors.CollectionChanged += DefaultValueErrors_CollectionChanged;
     }
 
     /// <summary>

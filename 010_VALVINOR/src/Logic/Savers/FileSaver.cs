@@ -81,8 +81,7 @@ public class FileSaver : PropertyChangedCatcher, ISaver
     /// </summary>
     public static string GetTempFilePath(string filePath)
     {
-        return filePath.Replace(
-            GetFileName(filePath), _tempFilesPrefix + GetFileName(filePath));
+        return Path.Combine(Path.GetDirectoryName(filePath) ?? string.Empty, _tempFilesPrefix + GetFileName(filePath));
     }
 
     public static bool TempFileExists(string filePath)
@@ -356,11 +355,16 @@ public class FileSaver : PropertyChangedCatcher, ISaver
     }
 
     /// <summary>
-    /// Nothing is caught here: XML parse and deserialization errors propagate to the caller.
+    /// A file that can't be read gives no parameters, with its error in exception. Otherwise nothing
+    /// is caught here: XML parse and deserialization errors propagate to the caller.
     /// </summary>
     public List<Parameter> ReadParametrs(out Exception? exception)
     {
-        var parasXml = XDocument.Parse(ReadFile(out exception));
+        string text = ReadFile(out exception);
+        if (exception != null)
+            return new List<Parameter>();
+
+        var parasXml = XDocument.Parse(text);
         var serializer = new DataContractSerializer(typeof(Parameter), ActivityManager.SerializableTypes);
         return parasXml.Descendants()
             .Where(x => x.Name.LocalName == "Parameter")
