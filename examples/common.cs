@@ -1,4 +1,4 @@
-#:project ../002_Evvivio/Evvivio.Common.csproj
+#:project ../Evvivio.Common/Evvivio.Common.csproj
 #:property PublishAot=false
 // Evvivio.Common: feature flags from appsettings.json beside the program, code/expression conversion,
 // JSON look-ups, paths and string checks.
