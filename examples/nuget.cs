@@ -1,4 +1,4 @@
-#:project ../008_ObsaNexNuget/ObsaNex.Nuget.csproj
+#:project ../ObsaNex.Nuget/ObsaNex.Nuget.csproj
 // ObsaNex.Nuget: the native libraries of a package folder for this platform, the runtime's probing
 // of them by name, and packages.config written from a lock file (project.assets.json).
 // Usage: dotnet run examples/nuget.cs <folder> <lock file>
