@@ -29,7 +29,7 @@ public sealed class ChromeMessagingHostTests : IDisposable
     private string CopyHost(string folder)
     {
         var configuration = new DirectoryInfo(AppContext.BaseDirectory).Parent!.Name;
-        var output = Path.Combine(RepoRoot, "007_ChromeMessagingHost", "bin", configuration, "net10.0");
+        var output = Path.Combine(RepoRoot, "ChromeMessagingHost", "bin", configuration, "net10.0");
         var target = Path.Combine(_root, folder);
         foreach (var file in Directory.GetFiles(output, "*", SearchOption.AllDirectories))
         {
