@@ -1,4 +1,4 @@
-#:project ../009_UIFlowchart/UI.Flowchart.csproj
+#:project ../UI.Flowchart/UI.Flowchart.csproj
 // UI.Flowchart: two steps on a flowchart, an arrow from one to the other, and its path before and
 // after a step moves.
 using UI.Flowchart.Enums;
