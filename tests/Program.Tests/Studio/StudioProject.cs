@@ -193,14 +193,14 @@ public sealed class StudioProject : IDisposable
     }
 
     /// <summary>
-    /// A file of the sample project beside the studio (003_StudioViewsProjectScreen/sample).
+    /// A file of the sample project beside the studio (Studio/sample).
     /// </summary>
     public static string SampleFile(string name)
     {
         var folder = new DirectoryInfo(AppContext.BaseDirectory);
         while (!File.Exists(Path.Combine(folder.FullName, "Program.sln")))
             folder = folder.Parent!;
-        return Path.Combine(folder.FullName, "003_StudioViewsProjectScreen", "sample", name);
+        return Path.Combine(folder.FullName, "Studio", "sample", name);
     }
 
     /// <summary>
