@@ -1,4 +1,4 @@
-#:project ../010_VALVINOR/VALVINOR.csproj
+#:project ../VALVINOR/VALVINOR.csproj
 #:property PublishAot=false
 // VALVINOR, the automation engine: activities and their metadata, steps of a script, saving and
 // reading script files (a step whose activity is gone comes back unresolved), loops and the
