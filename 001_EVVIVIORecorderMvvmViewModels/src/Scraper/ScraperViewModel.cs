@@ -187,7 +187,7 @@ public sealed partial class ScraperViewModel : ActivatableViewModel
             .BindTo(this, x => x.ErrorMessage);
 
         this.WhenAnyValue(x => x.ErrorMessage)
-            .Where(x => x.HasValue && x.HasValue)
+            .Where(x => x.HasValue)
             .Subscribe(async error =>
                 {
                     await ShowErrorInteraction.Handle(error);
@@ -462,7 +462,7 @@ public sealed partial class ScraperViewModel : ActivatableViewModel
                 CreateVisualProviders();
             }
 
-            elementPicker = _visualProviders!.First!.Value.provider;
+            elementPicker = _visualProviders.First!.Value.provider;
         }
 
         _cancelationTokenSource = new CancellationTokenSource();
