@@ -47,8 +47,6 @@ public class ColumnSettingsViewModel : ReactiveObject
 
     private string GetStringFromTable()
     {
-        var table = DataColumn.Table;
-
         return GetStringFromTable(", ", DefaultRowCount);
     }
 
@@ -67,9 +65,7 @@ public class ColumnSettingsViewModel : ReactiveObject
     {
         var table = DataColumn.Table;
         // A null cell becomes an empty entry in the joined text.
-        string values = string.Join(separator,
+        return string.Join(separator,
             table.Rows.Cast<DataRow>().Take(Math.Min(count, table.Rows.Count)).Select(row => row[DataColumn]?.ToString()));
-
-        return values;
     }
 }
