@@ -309,14 +309,14 @@ internal static class StepPropertyViewExtensions
         }
         else if (stepPropertyValue.Property.Type == typeof(FormFieldModel))
         {
-            var formFieldManager = stepPropertyValue.Value as FormFieldModel;
-            if (formFieldManager is null)
+            var formFieldModel = stepPropertyValue.Value as FormFieldModel;
+            if (formFieldModel is null)
             {
-                formFieldManager = new FormFieldModel();
-                stepPropertyValue.Value = formFieldManager;
+                formFieldModel = new FormFieldModel();
+                stepPropertyValue.Value = formFieldModel;
             }
 
-            var viewModel = new FormFieldQueueViewModel(stepPropertyValue, step, scriptDocument, formFieldManager);
+            var viewModel = new FormFieldQueueViewModel(stepPropertyValue, step, scriptDocument, formFieldModel);
             var view = new FormFieldQueueView { ViewModel = viewModel };
 
             window.Content = view;
