@@ -13,7 +13,6 @@ public class HotkeyArguments
 
     public override string ToString()
     {
-        var gesture = new KeyGesture(Key, Modifiers);
-        return gesture.ToString();
+        return new KeyGesture(Key, Modifiers).ToString();
     }
 }
