@@ -41,9 +41,9 @@ public class DictionarySettings : ICompilableType<Dictionary<string, object?>>
         // Cleared first so that compiling again replaces the results instead of appending to them.
         _compiledExpressions.Clear();
 
-        foreach (var ArgumentToCompiles in ArgumentsToCompile)
+        foreach (var argument in ArgumentsToCompile)
         {
-            _compiledExpressions.Add(compileFunc(ArgumentToCompiles.Expression));
+            _compiledExpressions.Add(compileFunc(argument.Expression));
         }
     }
 
