@@ -58,7 +58,7 @@ namespace ExcelCellProperties
             string numberFormat, 
             NumberFormat numberFormatEnum,
             FontExcel fontExcel, 
-            Color? foreGrounColorRgb, CellBorders cellBorders)
+            Color? foregroundColor, CellBorders cellBorders)
         {
             ShrinkToFit = shrinkToFit;
             IsLocked = isLocked;
@@ -70,7 +70,7 @@ namespace ExcelCellProperties
             NumberFormat = numberFormat;
             NumberFormatEnum = numberFormatEnum;
             FontExcel = fontExcel;
-            ForegroundColor = foreGrounColorRgb;
+            ForegroundColor = foregroundColor;
             CellBorders = cellBorders;
         }
 
