@@ -60,7 +60,7 @@ namespace VALVINOR.Core
             _defaultProperties = new ConcurrentDictionary<Type, ReadOnlyCollection<Property>>(Environment.ProcessorCount, Activity.ApproximatlyActivityCount);
             // The value is discarded. Only the read matters, because it makes CodePageEncodings
             // initialize before any activity exists.
-            var t = CodePageEncodings.CP866;
+            _ = CodePageEncodings.CP866;
         }
 
 
@@ -328,8 +328,8 @@ namespace VALVINOR.Core
             { if (this.Set(out ScreenName attribute, ref type) && attribute.Value != null) ScreenName = attribute.Value; else ScreenName = this.Name; }
             { if (this.Set(out Description attribute, ref type)) Description = attribute.Value ?? string.Empty; }
             { if (this.Set(out Path attribute, ref type)) Path = attribute.Value ?? string.Empty; }
-            { if (this.Set(out PathIndex attribute, ref type)) PathIndex = attribute.Value == null ? null : attribute.Value; }
-            { if (this.Set(out Tags attribute, ref type)) Tags = attribute.Value == null ? null : attribute.Value; }
+            { if (this.Set(out PathIndex attribute, ref type)) PathIndex = attribute.Value; }
+            { if (this.Set(out Tags attribute, ref type)) Tags = attribute.Value; }
             { if (this.Set(out IsStepIDChooser attribute, ref type) && this.Set(out Path pathAttribute, ref type)) Path = pathAttribute.Value ?? string.Empty; }
             { if (this.Set(out NotForUser attribute, ref type)) NotForUser = attribute.Value; }
             { if (this.Set(out Deprecated attribute, ref type)) Deprecated = attribute.Value; }
