@@ -323,34 +323,34 @@ namespace VALVINOR.Core
         /// <param name="type">Тип активности</param>
         private void ReadAttr(Type type)
         {
-            { if (this.Set(out IsLoop attribute, ref type)) IsLoop = attribute.Value; }
-            { if (this.Set(out IsManager attribute, ref type)) IsManager = attribute.Value; }
-            { if (this.Set(out ScreenName attribute, ref type) && attribute.Value != null) ScreenName = attribute.Value; else ScreenName = this.Name; }
-            { if (this.Set(out Description attribute, ref type)) Description = attribute.Value ?? string.Empty; }
-            { if (this.Set(out Path attribute, ref type)) Path = attribute.Value ?? string.Empty; }
-            { if (this.Set(out PathIndex attribute, ref type)) PathIndex = attribute.Value; }
-            { if (this.Set(out Tags attribute, ref type)) Tags = attribute.Value; }
-            { if (this.Set(out IsStepIDChooser attribute, ref type) && this.Set(out Path pathAttribute, ref type)) Path = pathAttribute.Value ?? string.Empty; }
-            { if (this.Set(out NotForUser attribute, ref type)) NotForUser = attribute.Value; }
-            { if (this.Set(out Deprecated attribute, ref type)) Deprecated = attribute.Value; }
-            { if (this.Set(out CanHasChilds attribute, ref type)) { CanHasChilds = attribute.Value; AllowedChildren = attribute.Types; }
+            { if (this.TryGetAttribute(out IsLoop attribute, ref type)) IsLoop = attribute.Value; }
+            { if (this.TryGetAttribute(out IsManager attribute, ref type)) IsManager = attribute.Value; }
+            { if (this.TryGetAttribute(out ScreenName attribute, ref type) && attribute.Value != null) ScreenName = attribute.Value; else ScreenName = this.Name; }
+            { if (this.TryGetAttribute(out Description attribute, ref type)) Description = attribute.Value ?? string.Empty; }
+            { if (this.TryGetAttribute(out Path attribute, ref type)) Path = attribute.Value ?? string.Empty; }
+            { if (this.TryGetAttribute(out PathIndex attribute, ref type)) PathIndex = attribute.Value; }
+            { if (this.TryGetAttribute(out Tags attribute, ref type)) Tags = attribute.Value; }
+            { if (this.TryGetAttribute(out IsStepIDChooser attribute, ref type) && this.TryGetAttribute(out Path pathAttribute, ref type)) Path = pathAttribute.Value ?? string.Empty; }
+            { if (this.TryGetAttribute(out NotForUser attribute, ref type)) NotForUser = attribute.Value; }
+            { if (this.TryGetAttribute(out Deprecated attribute, ref type)) Deprecated = attribute.Value; }
+            { if (this.TryGetAttribute(out CanHasChilds attribute, ref type)) { CanHasChilds = attribute.Value; AllowedChildren = attribute.Types; }
                                                                                                             }
-            { if (this.Set(out OnlyForParents attribute, ref type)) AllowedParents = attribute.Types; }
-            { if (this.Set(out IsGptAssisted attribute, ref type)) IsGptAssisted = attribute.Value; }
-            { if (this.Set(out AllowedPrecedingSiblingsAttribute attribute, ref type)) AllowedPrecedingSiblings = attribute.Types; }
-            { if (this.Set(out AllowedSubsequentSiblingsAttribute attribute, ref type)) AllowedSubsequentSiblings = attribute.Types; }
-            { if (this.Set(out OptionList attribute, ref type)) { var array = attribute.Value; if (array.Length > 0) OptionList = Array.AsReadOnly(array); } }
-            { if (this.Set(out DefaultOptionAttribute attribute, ref type)) { var value = attribute.Value; if (value >= 0 && value < OptionList.Count) DefaultOptionIndex = value; } }
-            { if (this.Set(out OptionsDescriptions attribute, ref type)) { var array = attribute.Value; if (array.Length > 0) OptionsDescriptions = Array.AsReadOnly(array); } }
-            { if (this.Set(out Childs attribute, ref type)) Childs = attribute.Value; }
-            { if (this.Set(out Representation attribute, ref type)) _representation = attribute.Value ?? ""; }
-            { if (this.Set(out Icon attribute, ref type)) { Icon = attribute.IconUri; } }
-            { if (this.Set(out DisallowExceptionHandlingAttribute attribute, ref type)) AllowsExceptionHandling = !attribute.DisallowsHandling; }
-            { if (this.Set(out ImageAttribute attribute, ref type)) { ImageData = attribute.ImageData; ImageKind = attribute.ImageKind; } }
-            { if (this.Set(out PageAddress attribute, ref type)) { if (string.IsNullOrWhiteSpace(attribute.Value) == false) PageAdress = attribute.Value; } }
-            { if (this.Set(out DisplayAsTreeAttribute attribute, ref type)) { IsDisplayedAsTree = attribute.Value; } }
-            { if (this.Set(out PlatformCompatibilityAttribute attribute, ref type)) { SupportedPlatforms = attribute.SupportedPlatforms; } }
-            { if (this.Set(out HaveObjectsToCloseAttribute attribute, ref type)) { HaveObjectsToClose = attribute.Value; } }
+            { if (this.TryGetAttribute(out OnlyForParents attribute, ref type)) AllowedParents = attribute.Types; }
+            { if (this.TryGetAttribute(out IsGptAssisted attribute, ref type)) IsGptAssisted = attribute.Value; }
+            { if (this.TryGetAttribute(out AllowedPrecedingSiblingsAttribute attribute, ref type)) AllowedPrecedingSiblings = attribute.Types; }
+            { if (this.TryGetAttribute(out AllowedSubsequentSiblingsAttribute attribute, ref type)) AllowedSubsequentSiblings = attribute.Types; }
+            { if (this.TryGetAttribute(out OptionList attribute, ref type)) { var array = attribute.Value; if (array.Length > 0) OptionList = Array.AsReadOnly(array); } }
+            { if (this.TryGetAttribute(out DefaultOptionAttribute attribute, ref type)) { var value = attribute.Value; if (value >= 0 && value < OptionList.Count) DefaultOptionIndex = value; } }
+            { if (this.TryGetAttribute(out OptionsDescriptions attribute, ref type)) { var array = attribute.Value; if (array.Length > 0) OptionsDescriptions = Array.AsReadOnly(array); } }
+            { if (this.TryGetAttribute(out Childs attribute, ref type)) Childs = attribute.Value; }
+            { if (this.TryGetAttribute(out Representation attribute, ref type)) _representation = attribute.Value ?? ""; }
+            { if (this.TryGetAttribute(out Icon attribute, ref type)) { Icon = attribute.IconUri; } }
+            { if (this.TryGetAttribute(out DisallowExceptionHandlingAttribute attribute, ref type)) AllowsExceptionHandling = !attribute.DisallowsHandling; }
+            { if (this.TryGetAttribute(out ImageAttribute attribute, ref type)) { ImageData = attribute.ImageData; ImageKind = attribute.ImageKind; } }
+            { if (this.TryGetAttribute(out PageAddress attribute, ref type)) { if (string.IsNullOrWhiteSpace(attribute.Value) == false) PageAdress = attribute.Value; } }
+            { if (this.TryGetAttribute(out DisplayAsTreeAttribute attribute, ref type)) { IsDisplayedAsTree = attribute.Value; } }
+            { if (this.TryGetAttribute(out PlatformCompatibilityAttribute attribute, ref type)) { SupportedPlatforms = attribute.SupportedPlatforms; } }
+            { if (this.TryGetAttribute(out HaveObjectsToCloseAttribute attribute, ref type)) { HaveObjectsToClose = attribute.Value; } }
         }
 
         /// <summary>
@@ -422,11 +422,11 @@ namespace VALVINOR.Core
     /// <summary>
     /// Utility class for working with Activity instances.
     /// </summary>
-    static class ActivityExtentions
+    static class ActivityExtensions
     {
         // read <T> attribute and set it in attribute, if attribute is not null then "result id true" else
         // we set null and "result is false"
-        internal static bool Set<T>(this Activity _, out T attribute, ref Type type) where T : Attribute
+        internal static bool TryGetAttribute<T>(this Activity _, out T attribute, ref Type type) where T : Attribute
             => (attribute = (T)System.Attribute.GetCustomAttribute(type, typeof(T))) != null;
     }
 }
