@@ -51,10 +51,10 @@ public static class CodeEditorHelper
             return "";
         }
         string res = expression.Trim();
-        bool remove0 = false;
+        bool isVerbatim = false;
         if (res[0] == '@')
         {
-            remove0 = true;
+            isVerbatim = true;
             // TrimStart removes every leading '@', not just one.
             res = res.TrimStart('@');
         }
@@ -73,7 +73,7 @@ public static class CodeEditorHelper
             res = res.Length > 1 ? res.Substring(0, res.Length - 1) : "";
         }
 
-        if (remove0)
+        if (isVerbatim)
         {
             // Verbatim literal: "" collapses to ".
             res = res.Replace("\"\"", "\"");
