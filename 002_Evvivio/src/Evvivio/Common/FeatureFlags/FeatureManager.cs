@@ -23,11 +23,11 @@ public class FeatureManager<T> : IFeatureManager<T>
     protected readonly Dictionary<T, bool> allFeatureFlags;
 
     /// <param name="flagsFilenames">Appsetting.json file names</param>
-    /// <param name="fileSystem">Reader used to load the flag files</param>
-    public FeatureManager(string[] flagsFilenames, Evvivio.Common.Files.ITextReader fileSystem = null, Assembly launchedAssembly = null)
+    /// <param name="textReader">Reader used to load the flag files</param>
+    public FeatureManager(string[] flagsFilenames, Evvivio.Common.Files.ITextReader textReader = null, Assembly launchedAssembly = null)
     {
         ArgumentNullException.ThrowIfNull(flagsFilenames);
-        textReader = fileSystem ?? new FileTextReader();
+        this.textReader = textReader ?? new FileTextReader();
         this.flagsFilenames = flagsFilenames;
         // Sized to the enum member count, since LoadFlags fills an entry for every member.
         allFeatureFlags = new(AllowedFlags.Length);
@@ -66,12 +66,12 @@ public class FeatureManager<T> : IFeatureManager<T>
             .Aggregate(Enumerable.Empty<JsonProperty>(), MergeProperties)
         ;
         // Keys that don't parse as a member of T are ignored in GetFlags.
-        foreach (var sf in GetFlags(flags))
+        foreach (var flag in GetFlags(flags))
         {
-            if (allFeatureFlags.ContainsKey(sf.Feature))
-                allFeatureFlags[sf.Feature] = sf.Enabled;
+            if (allFeatureFlags.ContainsKey(flag.Feature))
+                allFeatureFlags[flag.Feature] = flag.Enabled;
             else
-                allFeatureFlags.Add(sf.Feature, sf.Enabled);
+                allFeatureFlags.Add(flag.Feature, flag.Enabled);
         }
         // Enum members absent from every file default to disabled.
         FillOtherFlagsAs(false);
