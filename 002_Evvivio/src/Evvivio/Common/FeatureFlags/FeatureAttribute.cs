@@ -16,9 +16,9 @@ public sealed class FeatureAttribute : Attribute
 	/// </summary>
 	public FeatureAttribute(object feature, bool isEnabled)
 	{
-		if (feature is Enum enmFeature)
+		if (feature is Enum enumFeature)
 		{
-			Feature = enmFeature;
+			Feature = enumFeature;
 			IsEnabled = isEnabled;
 		}
 		else throw new ArgumentException(nameof(feature));
