@@ -281,8 +281,7 @@ public sealed class ThreadSafeObservableCollection<T> : IList<T>, IReadOnlyList<
         _rwLock.EnterReadLock();
         try
         {
-            var tmp = new List<T>(_items);
-            return tmp.GetEnumerator();
+            return new List<T>(_items).GetEnumerator();
         }
         finally
         {
