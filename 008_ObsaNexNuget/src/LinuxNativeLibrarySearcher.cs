@@ -54,17 +54,17 @@ public sealed partial class LinuxNativeLibrarySearcher : INativeLibrarySearcher
 
         List<(string FilePath, string? RuntimeIdentifier)> runtimeFiles = [];
 
-        foreach (string nativeDllFileMask in _nativeDllFileMasks.SelectMany((mask) => _fileSystem.Directory.EnumerateFiles(directoryPath, mask, _fileEnumerationOptions)))
+        foreach (string nativeLibraryFilePath in _nativeDllFileMasks.SelectMany((mask) => _fileSystem.Directory.EnumerateFiles(directoryPath, mask, _fileEnumerationOptions)))
         {
             // Files that are not directly inside a runtimes/<rid>/native folder do not match and
             // are dropped. The pattern needs forward slashes.
-            Match runtimeMatch = GetPlatformInformationRegex().Match(nativeDllFileMask);
+            Match runtimeMatch = GetPlatformInformationRegex().Match(nativeLibraryFilePath);
 
             if (runtimeMatch != null && runtimeMatch.Success)
             {
                 // For ".../runtimes/linux-x64/native/libfoo.so" the group is "linux-x64". It keeps
                 // the path's original casing.
-                runtimeFiles.Add((nativeDllFileMask, runtimeMatch.Groups["runtime"].Value));
+                runtimeFiles.Add((nativeLibraryFilePath, runtimeMatch.Groups["runtime"].Value));
             }
         }
 
@@ -88,8 +88,7 @@ public sealed partial class LinuxNativeLibrarySearcher : INativeLibrarySearcher
         {
             // No compatible runtime found.
 
-            System.Collections.Generic.IEnumerable<string> noFiles = Array.Empty<string>();
-            return noFiles;
+            return Array.Empty<string>();
         }
 
         // Prefer the compatible runtime for the current platform.
