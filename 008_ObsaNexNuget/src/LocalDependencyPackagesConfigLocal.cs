@@ -148,11 +148,6 @@ public sealed class LocalDependencyPackagesConfigLocal : IPackagesConfigLocal
     {
         // A null runtime identifier selects the framework-only target rather than a
         // runtime-specific one.
-        if (_localDependencyConfig.ReadLockFile().GetTarget(_frameworkProvider.CurrentFramework, null) is not { } target)
-        {
-            return null;
-        }
-
-        return target;
+        return _localDependencyConfig.ReadLockFile().GetTarget(_frameworkProvider.CurrentFramework, null);
     }
 }
