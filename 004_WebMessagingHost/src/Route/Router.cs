@@ -70,11 +70,6 @@ public class Router : IRouter
     {
         using (_lock.GetWriteLock())
         {
-            if (!_routes.TryGetValue(instanceId, out var routes))
-            {
-                return;
-            }
-
             if (!_routes.TryGetValue(instanceId, out var sockets))
             {
                 return;
@@ -83,7 +78,7 @@ public class Router : IRouter
             var socketInfoList = sockets.Where(socketInfo => socketInfo.SocketId == socketId).ToList();
             foreach (var socketInfo in socketInfoList)
             {
-                routes.Remove(socketInfo);
+                sockets.Remove(socketInfo);
             }
 
         }
@@ -117,8 +112,7 @@ public class Router : IRouter
                 return [];
             }
 
-            var collection = sockets.Select(x => x.SocketId).ToList();
-            return collection;
+            return sockets.Select(x => x.SocketId).ToList();
         }
     }
 
@@ -191,8 +185,7 @@ public class Router : IRouter
     {
         using (_lock.GetReadLock())
         {
-            var collection = _routes.Keys.ToList();
-            return collection;
+            return _routes.Keys.ToList();
         }
     }
 
