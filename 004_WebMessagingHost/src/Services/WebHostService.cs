@@ -97,8 +97,8 @@ public class WebHostService : IHostedService
         if (message.MessageType == WebHostMessageType.SendMessage)
         {
             _broadcastManager.StopHandling(message.InstanceId!);
-            var rowString = Convert.FromBase64String(message.Data!);
-            var jsonString = Encoding.UTF8.GetString(rowString);
+            var rawBytes = Convert.FromBase64String(message.Data!);
+            var jsonString = Encoding.UTF8.GetString(rawBytes);
             DataMessageHandler(message.InstanceId!, jsonString);
         }
     }
@@ -335,8 +335,7 @@ public class WebHostService : IHostedService
             socketIds = _connectionManager.GetAllConnectionIds();
             if (broadcastFunction == BroadcastFunctions.Highlight)
             {
-                var dataMessage = new DataMessage(CompleteMessage);
-                await SendMessageAsync(instanceId, dataMessage);
+                await SendMessageAsync(instanceId, new DataMessage(CompleteMessage));
             }
 
             _broadcastManager.StartHandling(instanceId, [.. socketIds]);
@@ -357,29 +356,25 @@ public class WebHostService : IHostedService
         if (eventCatchFunction == EventCatchFunction.Start)
         {
             _eventCatchWatcher.IsWatch = true;
-            var result = new DataMessage(CompleteMessage);
-            await SendMessageAsync(instanceId, result);
+            await SendMessageAsync(instanceId, new DataMessage(CompleteMessage));
         }
 
         if (eventCatchFunction == EventCatchFunction.Check)
         {
             if (_eventCatchWatcher.IsCatch)
             {
-                var result = new DataMessage(_eventCatchWatcher.Message);
-                await SendMessageAsync(instanceId, result);
+                await SendMessageAsync(instanceId, new DataMessage(_eventCatchWatcher.Message));
             }
             else
             {
-                var result = new DataMessage(CheckMessage);
-                await SendMessageAsync(instanceId, result);
+                await SendMessageAsync(instanceId, new DataMessage(CheckMessage));
             }
         }
 
         if (eventCatchFunction == EventCatchFunction.Stop)
         {
             _eventCatchWatcher.Reset();
-            var result = new DataMessage(CompleteMessage);
-            await SendMessageAsync(instanceId, result);
+            await SendMessageAsync(instanceId, new DataMessage(CompleteMessage));
         }
     }
 
