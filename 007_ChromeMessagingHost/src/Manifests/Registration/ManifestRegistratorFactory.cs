@@ -5,7 +5,7 @@ using ChromeMessagingHost.Properties;
 
 namespace ChromeMessagingHost.Manifests.Registration;
 
-internal sealed class ManifestRegistratorFactory : IManifestRegistractorFactory
+internal sealed class ManifestRegistratorFactory : IManifestRegistratorFactory
 {
     private readonly IManifestSerializerFactory _serializerFactory;
     private readonly Browser _browser;
