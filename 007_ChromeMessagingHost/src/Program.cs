@@ -96,8 +96,7 @@ internal class Program
 	{
 		var serializerFactory = new ManifestSerializerFactory();
 		var registratorFactory = new ManifestRegistratorFactory(serializerFactory, CurrentBrowser);
-		var manifestRegistrator = registratorFactory.GetRegistrator();
-		return manifestRegistrator;
+		return registratorFactory.GetRegistrator();
 	}
 
 	/// <summary>

@@ -24,7 +24,6 @@ internal class ResponseConfirmation
 	public JObject? GetJObject()
 	{
 		var json = JsonConvert.SerializeObject(this);
-		var jobj = JsonConvert.DeserializeObject<JObject>(json);
-		return jobj;
+		return JsonConvert.DeserializeObject<JObject>(json);
 	}
 }

@@ -47,7 +47,6 @@ internal abstract class LinuxManifestRegistrator : ManifestRegistrator
     private FileInfo GetSymbolicLinkInfo()
     {
         string symlinkPath = Path.Combine(TargetDirectoryPath, GetManifestFileName());
-        FileInfo symlinkInfo = new FileInfo(symlinkPath);
-        return symlinkInfo;
+        return new FileInfo(symlinkPath);
     }
 }

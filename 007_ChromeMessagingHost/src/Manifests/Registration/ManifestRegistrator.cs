@@ -46,7 +46,6 @@ internal abstract class ManifestRegistrator : IManifestRegistrator
 
     private string GetManifestFilePath()
     {
-        string manifestFilePath = Path.Combine(AppContext.BaseDirectory, GetManifestFileName());
-        return manifestFilePath;
+        return Path.Combine(AppContext.BaseDirectory, GetManifestFileName());
     }
 }

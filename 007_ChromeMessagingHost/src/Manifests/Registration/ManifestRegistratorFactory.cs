@@ -24,7 +24,7 @@ internal sealed class ManifestRegistratorFactory : IManifestRegistratorFactory
 
         // Each browser is matched only on Windows or Linux. On any other system it falls to
         // PlatformNotSupportedException. On Windows, Yandex uses the Chrome registry key.
-        IManifestRegistrator registrator = _browser switch
+        return _browser switch
         {
             Browser.Chrome when OperatingSystem.IsWindows() => new ChromeWindowsRegistryManifestRegistrator(serializer),
             Browser.Chrome when OperatingSystem.IsLinux() => new ChromiumLinuxManifestRegistrator(serializer),
@@ -36,7 +36,5 @@ internal sealed class ManifestRegistratorFactory : IManifestRegistratorFactory
             Browser.Unknown => throw new InvalidOperationException(Resources.Registrator_Exception_BrowserUnknown),
             _ => throw new PlatformNotSupportedException()
         };
-
-        return registrator;
     }
 }

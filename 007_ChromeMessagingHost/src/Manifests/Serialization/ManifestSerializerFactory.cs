@@ -12,7 +12,7 @@ internal sealed class ManifestSerializerFactory : IManifestSerializerFactory
     /// </summary>
     public IManifestSerializer GetSerializer(Browser browser)
     {
-        IManifestSerializer serializer = browser switch
+        return browser switch
         {
             Browser.Chrome => new GoogleManifestJsonSerializer(),
             Browser.Firefox => new MozillaManifestJsonSerializer(),
@@ -21,7 +21,5 @@ internal sealed class ManifestSerializerFactory : IManifestSerializerFactory
                 string.Format(Resources.ManifestSerializerFactory_BrowserUnknown, browser)),
             _ => throw new ArgumentOutOfRangeException(nameof(browser), browser, null)
         };
-
-        return serializer;
     }
 }

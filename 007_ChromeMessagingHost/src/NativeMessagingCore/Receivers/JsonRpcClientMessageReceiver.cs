@@ -66,8 +66,6 @@ public class JsonRpcClientMessageReceiver : ClientMessageReceiver
 		Logger.Debug("ChromeMessage is written");
 		Logger.Trace($"ChromeMessage is: {chromeMessage}");
 
-		var result = chromeMessage.ToString(Formatting.None);
-
-		return result;
+		return chromeMessage.ToString(Formatting.None);
 	}
 }
