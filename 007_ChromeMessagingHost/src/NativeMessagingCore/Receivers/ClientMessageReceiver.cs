@@ -36,23 +36,21 @@ public abstract class ClientMessageReceiver : IClientMessageReceiver
 		Logger.Debug($"Incoming {length} B of data.");
 
 		// Rent may return a larger array, so only the first length bytes are filled and decoded.
-		var text = ArrayPool<byte>.Shared.Rent(length);
+		var buffer = ArrayPool<byte>.Shared.Rent(length);
 
 		var inputString = String.Empty;
 		try
 		{
-			var payload = text.AsSpan(0, length);
+			var payload = buffer.AsSpan(0, length);
 			ReadStream(stdin, payload);
 			inputString = _encoding.GetString(payload);
 		}
 		finally
 		{
-			ArrayPool<byte>.Shared.Return(text);
+			ArrayPool<byte>.Shared.Return(buffer);
 		}
 
-		var result = JsonConvert.DeserializeObject<JObject>(inputString)!;
-
-		return result;
+		return JsonConvert.DeserializeObject<JObject>(inputString)!;
 	}
 
 	/// <summary>
