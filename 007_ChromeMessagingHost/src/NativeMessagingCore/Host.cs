@@ -143,7 +143,7 @@ public abstract class Host
 	}
 
 	protected abstract bool IsBrowserRunning();
-    protected ObsaNex.Helpers.IProcessFunctions ProcessFunctions { get; }
+    protected IProcessFunctions ProcessFunctions { get; }
     protected ILogger Logger => _logger.Value;
 	protected virtual ILogger CreateLogger()
 	{
