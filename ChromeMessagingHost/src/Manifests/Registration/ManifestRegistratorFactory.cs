@@ -5,7 +5,7 @@ using ChromeMessagingHost.Properties;
 
 namespace ChromeMessagingHost.Manifests.Registration;
 
-internal sealed class ManifestRegistratorFactory : IManifestRegistractorFactory
+internal sealed class ManifestRegistratorFactory : IManifestRegistratorFactory
 {
     private readonly IManifestSerializerFactory _serializerFactory;
     private readonly Browser _browser;
@@ -24,7 +24,7 @@ internal sealed class ManifestRegistratorFactory : IManifestRegistractorFactory
 
         // Each browser is matched only on Windows or Linux. On any other system it falls to
         // PlatformNotSupportedException. On Windows, Yandex uses the Chrome registry key.
-        IManifestRegistrator registrator = _browser switch
+        return _browser switch
         {
             Browser.Chrome when OperatingSystem.IsWindows() => new ChromeWindowsRegistryManifestRegistrator(serializer),
             Browser.Chrome when OperatingSystem.IsLinux() => new ChromiumLinuxManifestRegistrator(serializer),
@@ -36,7 +36,5 @@ internal sealed class ManifestRegistratorFactory : IManifestRegistractorFactory
             Browser.Unknown => throw new InvalidOperationException(Resources.Registrator_Exception_BrowserUnknown),
             _ => throw new PlatformNotSupportedException()
         };
-
-        return registrator;
     }
 }
