@@ -358,20 +358,20 @@ public sealed class ArrowViewModel : FlowchartItemViewModel
         if (startNode != _previousStartNode)
         {
             var connectionAction = startNode is null ? ConnectionAction.Detached : ConnectionAction.Attached;
-            var startNodeForMelsatiaInvocation = startNode ?? _previousStartNode;
-            var connectionChangedEventArgs = new ConnectionChangedEventArgs(connectionAction, startNodeForMelsatiaInvocation, StartArrowConnector);
+            var startNodeForEventInvocation = startNode ?? _previousStartNode;
+            var connectionChangedEventArgs = new ConnectionChangedEventArgs(connectionAction, startNodeForEventInvocation, StartArrowConnector);
 
-            startNodeForMelsatiaInvocation?.InvokeConnectionChangedByUser(connectionChangedEventArgs);
+            startNodeForEventInvocation?.InvokeConnectionChangedByUser(connectionChangedEventArgs);
         }
 
         if (endNode != _previousEndNode)
         {
             var connectionAction = endNode is null ? ConnectionAction.Detached : ConnectionAction.Attached;
-            var endNodeForMelsatiaInvocation = endNode ?? _previousEndNode;
+            var endNodeForEventInvocation = endNode ?? _previousEndNode;
 
-            var connectionChangedEventArgs = new ConnectionChangedEventArgs(connectionAction, endNodeForMelsatiaInvocation, EndArrowConnector);
+            var connectionChangedEventArgs = new ConnectionChangedEventArgs(connectionAction, endNodeForEventInvocation, EndArrowConnector);
 
-            endNodeForMelsatiaInvocation?.InvokeConnectionChangedByUser(connectionChangedEventArgs);
+            endNodeForEventInvocation?.InvokeConnectionChangedByUser(connectionChangedEventArgs);
         }
 
         // The baseline moves to the current ends after every drag.
@@ -392,15 +392,15 @@ public sealed class ArrowViewModel : FlowchartItemViewModel
 
     private void HideIfNodesInSameCollapsedContainer()
     {
-        var startNodeParent = StartArrowConnector.AttachedNode;
-        var endNodeParent = EndArrowConnector.AttachedNode;
+        var startNode = StartArrowConnector.AttachedNode;
+        var endNode = EndArrowConnector.AttachedNode;
 
-        if (startNodeParent is null || endNodeParent is null)
+        if (startNode is null || endNode is null)
         {
             return;
         }
 
-        if (IsAttachedNodesContainsInSameTopLevelCollapsedContainer(startNodeParent, endNodeParent))
+        if (IsAttachedNodesContainsInSameTopLevelCollapsedContainer(startNode, endNode))
         {
             // Only the end connector is hidden here, and Show reverses exactly this.
             IsVisible = false;
