@@ -45,11 +45,11 @@ internal sealed class NodeConnectorsVisibilityService
 
     private void UpdateNodeConnectorsVisibilityState(IReadOnlyCollection<FlowchartItemViewModel> items)
     {
-        IEnumerable<NodeViewModel> nearMouseNodes = items
+        IEnumerable<NodeViewModel> nodes = items
             .OfType<NodeViewModel>();
         // Steps at their output connection limit never show connectors. When steps overlap, the
         // two with the highest ZIndex win.
-        IEnumerable<NodeViewModel> showConnectorsNodes = nearMouseNodes
+        IEnumerable<NodeViewModel> showConnectorsNodes = nodes
             .Where(x => (x.IsMouseNearStep || x.NodeConnectors.Any(a => a.IsMouseDown)) && !x.IsOutputConnectionsLimitReached())
             .OrderByDescending(x => x.ZIndex)
             .Take(StepsWithVisibleConnectorsCount);
@@ -60,7 +60,7 @@ internal sealed class NodeConnectorsVisibilityService
         }
         // Everything not picked above is hidden, so a step that drops out of the top two loses its
         // connectors on the next update.
-        IEnumerable<NodeViewModel> hideConnectorsNodes = nearMouseNodes
+        IEnumerable<NodeViewModel> hideConnectorsNodes = nodes
             .Except(showConnectorsNodes);
         foreach (var connector in hideConnectorsNodes
                      .SelectMany(n => n.NodeConnectors))

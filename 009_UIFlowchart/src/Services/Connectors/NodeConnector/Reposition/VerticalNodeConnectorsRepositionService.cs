@@ -19,8 +19,8 @@ internal abstract class VerticalNodeConnectorsRepositionService : NodeConnectors
     /// </summary>
     public override Vector2 GetPosition()
     {
-        float maxY = ParentNode.Y + NodeConnector.ParentNodeHeight / 2 + NodeConnector.PositionIndex * Spacing;
-        return new Vector2(GetSideX(), maxY);
+        float y = ParentNode.Y + NodeConnector.ParentNodeHeight / 2 + NodeConnector.PositionIndex * Spacing;
+        return new Vector2(GetSideX(), y);
     }
 
     protected abstract float GetSideX();
