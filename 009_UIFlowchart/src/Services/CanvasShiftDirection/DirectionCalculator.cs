@@ -176,8 +176,8 @@ public abstract class DirectionCalculator
         else
         {
             // Speed grows linearly from MinSpeed 1 at the band's inner border to MaxSpeed 30 at
-            // the edge, where 29 = 30 − 1. A depth of 50 gives 15.5.
-            _xAxisTargetSpeed = 1 + (_relativeToEdgeMouseX / EdgeOffset) * 29;
+            // the edge. A depth of 50 gives 15.5.
+            _xAxisTargetSpeed = MinSpeed + (_relativeToEdgeMouseX / EdgeOffset) * (MaxSpeed - MinSpeed);
         }
 
         if (_currentEdgeSide.Y == 0)
@@ -186,7 +186,7 @@ public abstract class DirectionCalculator
         }
         else
         {
-            _yAxisTargetSpeed = 1 + (_relativeToEdgeMouseY / EdgeOffset) * 29;
+            _yAxisTargetSpeed = MinSpeed + (_relativeToEdgeMouseY / EdgeOffset) * (MaxSpeed - MinSpeed);
         }
     }
 }
