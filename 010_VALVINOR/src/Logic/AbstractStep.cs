@@ -337,7 +337,7 @@ public abstract class AbstractStep : PropertyChangedCatcher, IDisposable
 	/// <summary>
 	/// A value holding the property's default.
 	/// </summary>
-	protected virtual StepPropertyValue BuildDefalultStepPropertyValue(Property property)
+	protected virtual StepPropertyValue BuildDefaultStepPropertyValue(Property property)
 	{
 		return new StepPropertyValue(property)
 		{

@@ -63,7 +63,7 @@ public partial class ExecutableStep : AbstractStep
 		}
 		protected set
 		{
-			if (!object.Equals((object)_activity, value))
+			if (!object.Equals(_activity, value))
 			{
 				_activity = value;
 				RaisePropertyChanged("_activityFullName");
@@ -125,11 +125,11 @@ public partial class ExecutableStep : AbstractStep
 
 	public override string Representation => Activity.GetRepresentation(base.SelectedOptionId);
 
-	public override IReadOnlyList<VALVINOR.Core.Property> Properties => Activity.Properties;
+	public override IReadOnlyList<Property> Properties => Activity.Properties;
 
 	public override List<string> ParametersOptions => Activity.OptionList.ToList();
 
-	public override List<VALVINOR.Logic.Steps.StepOption> StepOptions
+	public override List<StepOption> StepOptions
 	{
 		get
 		{
@@ -142,7 +142,7 @@ public partial class ExecutableStep : AbstractStep
 			{
 				descriptions = new string[Activity.OptionList.Count];
 			}
-			return optionList.Zip(descriptions, (string optionName, string optionDescription) => new VALVINOR.Logic.Steps.StepOption(optionName, optionDescription)).ToList();
+			return optionList.Zip(descriptions, (string optionName, string optionDescription) => new StepOption(optionName, optionDescription)).ToList();
 		}
 	}
 
@@ -210,17 +210,15 @@ public partial class ExecutableStep : AbstractStep
 			{
 				return null;
 			}
-			StepPropertyValue stepPropertyValue = Enumerable.FirstOrDefault<StepPropertyValue>(InPropertyValues, (StepPropertyValue x) => x.Property.IsGoToTargetSelector);
+			StepPropertyValue stepPropertyValue = InPropertyValues.FirstOrDefault((StepPropertyValue x) => x.Property.IsGoToTargetSelector);
 			if (stepPropertyValue == null)
 			{
 				return null;
 			}
-			StepPropertyValueDataType? dataType = stepPropertyValue.DataType;
-			StepPropertyValueDataType valueOrDefault = dataType.GetValueOrDefault();
 			// A value-mode expression is rewritten in place: the first GUID it contains moves into
 			// Value and Expression is cleared. Reading this property can therefore change the
 			// step, and if there is no match the value becomes an empty string.
-			if (dataType.HasValue && valueOrDefault == StepPropertyValueDataType.Values && stepPropertyValue.Expression != null)
+			if (stepPropertyValue.DataType == StepPropertyValueDataType.Values && stepPropertyValue.Expression != null)
 			{
 				string value = GuidRegex().Match(stepPropertyValue.Expression).Value;
 				stepPropertyValue.Expression = null;
@@ -298,7 +296,7 @@ public partial class ExecutableStep : AbstractStep
 	/// </summary>
 	public override void SetSettingValue(string settingName, object value, bool globalEvent = true)
 	{
-		VALVINOR.Logic.Steps.SettingPropertyChangeEventArgs settingPropertyChangeEventArgs = new VALVINOR.Logic.Steps.SettingPropertyChangeEventArgs
+		SettingPropertyChangeEventArgs settingPropertyChangeEventArgs = new SettingPropertyChangeEventArgs
 		{
 			Step = this,
 			SettingName = settingName,
@@ -425,12 +423,12 @@ public partial class ExecutableStep : AbstractStep
 		// Property values are rebuilt from the clone, one per entry in Properties and in the same
 		// order.
 		base.PropertyValues.Clear();
-		foreach (VALVINOR.Core.Property property in Properties)
+		foreach (Property property in Properties)
 		{
-			base.PropertyValues.Add(BuildDefalultStepPropertyValue(property));
+			base.PropertyValues.Add(BuildDefaultStepPropertyValue(property));
 		}
 		// Child steps that the activity lists are created with the step.
-		addSubordinationRules();
+		AddChildSteps();
 	}
 
 	internal override void Prepare()
@@ -441,7 +439,7 @@ public partial class ExecutableStep : AbstractStep
 		base.Prepare();
 	}
 
-	protected void addSubordinationRules()
+	protected void AddChildSteps()
 	{
 		foreach (Type child in Activity.Childs)
 		{
@@ -449,7 +447,7 @@ public partial class ExecutableStep : AbstractStep
 		}
 	}
 
-	protected override StepPropertyValue BuildDefalultStepPropertyValue(VALVINOR.Core.Property property)
+	protected override StepPropertyValue BuildDefaultStepPropertyValue(Property property)
 	{
 		// The default is read by reflection from the activity's CLR property of the same name. Out
 		// properties get an empty expression instead of a value.
