@@ -198,8 +198,7 @@ public class FileSaver : PropertyChangedCatcher, ISaver
 
     public RobotizationProject? ReadProject(out Exception? exception)
     {
-        var xsManager = ActivityManager.SerializableTypes;
-        var serializer = new DataContractSerializer(typeof(RobotizationProject), xsManager);
+        var serializer = new DataContractSerializer(typeof(RobotizationProject), ActivityManager.SerializableTypes);
 
         try
         {
@@ -258,15 +257,14 @@ public class FileSaver : PropertyChangedCatcher, ISaver
         result = null;
         exception = null;
 
-        var xsManager = ActivityManager.SerializableTypes;
-        var serializer = new DataContractSerializer(typeof(Script), xsManager);
+        var serializer = new DataContractSerializer(typeof(Script), ActivityManager.SerializableTypes);
         string str = ReadFile(out exception);
         if (exception is not null)
             return false;
 
         Script? deserializedScript;
 
-        // Plain deserialize first. On any failure, ParceScript rebuilds the XML with unloadable
+        // Plain deserialize first. On any failure, ParseScript rebuilds the XML with unloadable
         // steps turned into UnresolvedStep, and the result is read again.
         try
         {
@@ -276,8 +274,8 @@ public class FileSaver : PropertyChangedCatcher, ISaver
         {
             try
             {
-                string parcedScript = ParceScript(serializer, str);
-                deserializedScript = Deserialize<Script>(serializer, parcedScript);
+                string parsedScript = ParseScript(serializer, str);
+                deserializedScript = Deserialize<Script>(serializer, parsedScript);
             }
             catch (SerializationException ex)
             {
@@ -324,7 +322,7 @@ public class FileSaver : PropertyChangedCatcher, ISaver
         {
             try
             {
-                string? projectPath = DirectoryContainsPixprojFile(folder);
+                string? projectPath = FindPixprojFile(folder);
                 if (projectPath is not null)
                     return projectPath;
             }
@@ -339,7 +337,7 @@ public class FileSaver : PropertyChangedCatcher, ISaver
         {
             try
             {
-                string? projectPath = DirectoryContainsPixprojFile(parentFolder);
+                string? projectPath = FindPixprojFile(parentFolder);
                 if (projectPath is not null)
                     return projectPath;
 
@@ -423,7 +421,7 @@ public class FileSaver : PropertyChangedCatcher, ISaver
         }
     }
 
-    private static string? DirectoryContainsPixprojFile(string directoryPath)
+    private static string? FindPixprojFile(string directoryPath)
     {
         if (!Directory.Exists(directoryPath))
             return null;
@@ -446,19 +444,19 @@ public class FileSaver : PropertyChangedCatcher, ISaver
     /// original, nested ones included, is tried alone in it; failing steps are rewritten in the
     /// original, which is returned.
     /// </summary>
-    private static string ParceScript(DataContractSerializer serializer, string str)
+    private static string ParseScript(DataContractSerializer serializer, string str)
     {
         var scriptFormatXml = XDocument.Parse(str);
-        var deltatedXmlCopy = new XDocument(scriptFormatXml);
-        GetFirstDescendantNodeByName(deltatedXmlCopy, "Childs").RemoveNodes();
+        var shellXml = new XDocument(scriptFormatXml);
+        GetFirstDescendantNodeByName(shellXml, "Childs").RemoveNodes();
 
         // Each trial step's Parent reference is pointed at this value, the first attribute of
         // Logic whose local name contains Id, so the reference resolves.
-        string logicId = GetFirstDescendantNodeByName(deltatedXmlCopy, "Logic").Attributes()
+        string logicId = GetFirstDescendantNodeByName(shellXml, "Logic").Attributes()
             .First(x => x.Name.LocalName.Contains("Id")).Value;
 
         foreach (XElement step in scriptFormatXml.Descendants().Where(el => el.Name.LocalName == "AbstractStep"))
-            ParseStepsSafe(serializer, deltatedXmlCopy, step, logicId);
+            ParseStepsSafe(serializer, shellXml, step, logicId);
 
         return scriptFormatXml.ToString();
     }
@@ -471,24 +469,24 @@ public class FileSaver : PropertyChangedCatcher, ISaver
     {
         line = ErrorLine.Match(serializationException.Message).Value.Trim();
         position = ErrorPosition.Match(serializationException.Message).Value.Trim();
-        var ex = ErrorDllAndName.Matches(serializationException.Message);
+        var matches = ErrorDllAndName.Matches(serializationException.Message);
         nameActivity = "";
         dll = "";
-        if (ex.Count > 0)
+        if (matches.Count > 0)
         {
             // Uses the last match. For "/Lib:Name'" the assembly is the 3 characters between '/'
             // at 0 and ':' at 4, "Lib". Both outputs stay empty without a match.
-            string dllAndName = ex.Last().Value;
-            int indexInfoName = dllAndName.LastIndexOf(':');
-            int endDll = dllAndName.LastIndexOf('/');
-            if (indexInfoName != -1)
+            string dllAndName = matches.Last().Value;
+            int colonIndex = dllAndName.LastIndexOf(':');
+            int slashIndex = dllAndName.LastIndexOf('/');
+            if (colonIndex != -1)
             {
-                nameActivity = dllAndName[(indexInfoName + 1)..].Trim();
-                if (endDll != -1)
+                nameActivity = dllAndName[(colonIndex + 1)..].Trim();
+                if (slashIndex != -1)
                 {
-                    int lenDll = indexInfoName - endDll - 1;
-                    if (dllAndName.Length - endDll - 1 >= lenDll)
-                        dll = dllAndName.Substring(endDll + 1, lenDll).Trim();
+                    int lenDll = colonIndex - slashIndex - 1;
+                    if (dllAndName.Length - slashIndex - 1 >= lenDll)
+                        dll = dllAndName.Substring(slashIndex + 1, lenDll).Trim();
                 }
             }
         }
@@ -504,12 +502,12 @@ public class FileSaver : PropertyChangedCatcher, ISaver
         var copyStep = new XElement(step);
         if (!ParseStepSafe(serializer, document, copyStep, logicId))
         {
-            var copyStep2 = new XElement(step);
-            IEnumerable<XElement> nodeChilds = GetChildrenAbstractStep(copyStep2);
+            var strippedStep = new XElement(step);
+            IEnumerable<XElement> nodeChilds = GetChildrenAbstractStep(strippedStep);
             if (nodeChilds.Any())
             {
                 nodeChilds.Remove();
-                if (!ParseStepSafe(serializer, document, copyStep2, logicId))
+                if (!ParseStepSafe(serializer, document, strippedStep, logicId))
                     PrepareStepAsUnresolvedStep(step);
 
                 nodeChilds = GetChildrenAbstractStep(step);
@@ -528,10 +526,10 @@ public class FileSaver : PropertyChangedCatcher, ISaver
     /// Sets the type attribute to UnresolvedStep and clears PropertyValues; Childs is left in
     /// place. Throws if either is missing.
     /// </summary>
-    private static void PrepareStepAsUnresolvedStep(XElement copyStep)
+    private static void PrepareStepAsUnresolvedStep(XElement step)
     {
-        copyStep.Attributes().First(x => x.Name.LocalName == "type").Value = "UnresolvedStep";
-        copyStep.Nodes().OfType<XElement>()
+        step.Attributes().First(x => x.Name.LocalName == "type").Value = "UnresolvedStep";
+        step.Nodes().OfType<XElement>()
                         .First(x => x.Name.LocalName == "PropertyValues")
                         .Value = "";
     }
