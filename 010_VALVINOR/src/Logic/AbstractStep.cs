@@ -296,7 +296,7 @@ public abstract class AbstractStep : PropertyChangedCatcher, IDisposable
 		}
 		RaiseRootStepManipulationEvent(this, new DeleteStepsEventArgs
 		{
-			DeletededSteps = deleted,
+			DeletedSteps = deleted,
 			IsGlobalEvent = true
 		});
 	}

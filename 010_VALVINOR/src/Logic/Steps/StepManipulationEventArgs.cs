@@ -58,9 +58,9 @@ public class DeleteStepsEventArgs : StepManipulationEventArgs
 {
 	public override StepManipulationType ManipulationType => StepManipulationType.Delete;
 
-	public override AbstractStep[] Steps => DeletededSteps.Select((ManipulatedStep item) => item.Step).ToArray();
+	public override AbstractStep[] Steps => DeletedSteps.Select((ManipulatedStep item) => item.Step).ToArray();
 
-	public List<ManipulatedStep> DeletededSteps { get; set; }
+	public List<ManipulatedStep> DeletedSteps { get; set; }
 }
 public class OptionChangeEventArgs : StepManipulationEventArgs
 {
