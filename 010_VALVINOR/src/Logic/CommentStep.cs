@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Runtime.Serialization;
 using BR.Properties;
+using VALVINOR.Core;
+using VALVINOR.Logic.Steps;
 
 namespace VALVINOR.Logic;
 
@@ -22,12 +24,12 @@ public class CommentStep : AbstractStep
 		}
 	}
 
-	public override IReadOnlyList<VALVINOR.Core.Property> Properties
+	public override IReadOnlyList<Property> Properties
 	{
 		get
 		{
 			// Builds a new empty list on every read, so callers never share one instance.
-			return new List<VALVINOR.Core.Property>().AsReadOnly();
+			return new List<Property>().AsReadOnly();
 		}
 	}
 
@@ -101,7 +103,7 @@ public class CommentStep : AbstractStep
 			// Captured before assignment so the event can carry both values.
 			string oldText = _text;
 			_text = (string)value;
-			VALVINOR.Logic.Steps.SettingPropertyChangeEventArgs e = new VALVINOR.Logic.Steps.SettingPropertyChangeEventArgs
+			SettingPropertyChangeEventArgs e = new SettingPropertyChangeEventArgs
 			{
 				Step = this,
 				SettingName = "Text",

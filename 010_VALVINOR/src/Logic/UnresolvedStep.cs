@@ -27,8 +27,8 @@ public class UnresolvedStep : AbstractStep
 		{
 			// With no name the title is the label plus a trailing space. Otherwise the name is
 			// appended, e.g. "label (Name)".
-			string arg = (string.IsNullOrEmpty(_activityFullName) ? string.Empty : ("(" + _activityFullName + ")"));
-			return LocalizedStrings.UnresolvedStep_NameActivity + " " + arg;
+			string nameSuffix = (string.IsNullOrEmpty(_activityFullName) ? string.Empty : ("(" + _activityFullName + ")"));
+			return LocalizedStrings.UnresolvedStep_NameActivity + " " + nameSuffix;
 		}
 	}
 
