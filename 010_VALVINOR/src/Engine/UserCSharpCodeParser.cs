@@ -41,7 +41,7 @@ internal static partial class UserCSharpCodeParser
         // Tilde matches come before using matches, whatever their order in the source.
         List<Match> matches = [.. GetImportedNamespacesRegex().Matches(csharpCode).Cast<Match>(), .. GetUsingNamespacesRegex().Matches(csharpCode).Cast<Match>()];
 
-        if (matches is not null && matches.Count == 0)
+        if (matches.Count == 0)
         {
             return ImmutableArray<string>.Empty;
         }
@@ -61,10 +61,9 @@ internal static partial class UserCSharpCodeParser
 
     private static string TrimImportedNamespaces(string csharpCode)
     {
-        string trimmedCode;
         // Tilde imports are removed before using lines. Trim then drops the whitespace the removed
         // lines leave at the ends.
-        trimmedCode = GetImportedNamespacesRegex().Replace(csharpCode, string.Empty);
+        string trimmedCode = GetImportedNamespacesRegex().Replace(csharpCode, string.Empty);
         trimmedCode = GetUsingNamespacesRegex().Replace(trimmedCode, string.Empty).Trim();
 
         return trimmedCode;

@@ -38,8 +38,7 @@ public class ComplexStepManipulationEventArgs : StepManipulationEventArgs
 	{
 		// Flattens the parts' steps in order, keeping duplicates, once at construction. The source
 		// sequence itself is stored as given.
-		_steps = (from x in simpleStepManipulationEventArgs
-			select x.Steps).SelectMany((AbstractStep[] x) => x).ToArray();
+		_steps = simpleStepManipulationEventArgs.SelectMany((StepManipulationEventArgs x) => x.Steps).ToArray();
 		SimpleStepManipulationEventArgs = simpleStepManipulationEventArgs;
 	}
 }
