@@ -296,7 +296,7 @@ public abstract class AbstractStep : PropertyChangedCatcher, IDisposable
 		}
 		RaiseRootStepManipulationEvent(this, new DeleteStepsEventArgs
 		{
-			DeletededSteps = deleted,
+			DeletedSteps = deleted,
 			IsGlobalEvent = true
 		});
 	}
@@ -337,7 +337,7 @@ public abstract class AbstractStep : PropertyChangedCatcher, IDisposable
 	/// <summary>
 	/// A value holding the property's default.
 	/// </summary>
-	protected virtual StepPropertyValue BuildDefalultStepPropertyValue(Property property)
+	protected virtual StepPropertyValue BuildDefaultStepPropertyValue(Property property)
 	{
 		return new StepPropertyValue(property)
 		{

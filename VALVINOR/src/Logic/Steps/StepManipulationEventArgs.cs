@@ -38,8 +38,7 @@ public class ComplexStepManipulationEventArgs : StepManipulationEventArgs
 	{
 		// Flattens the parts' steps in order, keeping duplicates, once at construction. The source
 		// sequence itself is stored as given.
-		_steps = (from x in simpleStepManipulationEventArgs
-			select x.Steps).SelectMany((AbstractStep[] x) => x).ToArray();
+		_steps = simpleStepManipulationEventArgs.SelectMany((StepManipulationEventArgs x) => x.Steps).ToArray();
 		SimpleStepManipulationEventArgs = simpleStepManipulationEventArgs;
 	}
 }
@@ -58,9 +57,9 @@ public class DeleteStepsEventArgs : StepManipulationEventArgs
 {
 	public override StepManipulationType ManipulationType => StepManipulationType.Delete;
 
-	public override AbstractStep[] Steps => DeletededSteps.Select((ManipulatedStep item) => item.Step).ToArray();
+	public override AbstractStep[] Steps => DeletedSteps.Select((ManipulatedStep item) => item.Step).ToArray();
 
-	public List<ManipulatedStep> DeletededSteps { get; set; }
+	public List<ManipulatedStep> DeletedSteps { get; set; }
 }
 public class OptionChangeEventArgs : StepManipulationEventArgs
 {
