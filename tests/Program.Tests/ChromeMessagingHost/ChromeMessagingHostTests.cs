@@ -25,7 +25,7 @@ public sealed class ChromeMessagingHostTests : IDisposable
         return dir.FullName;
     }
 
-    /// <summary>Copies 007's build output (same configuration as the tests) into ROOT/folder.</summary>
+    /// <summary>Copies the host's build output (same configuration as the tests) into ROOT/folder.</summary>
     private string CopyHost(string folder)
     {
         var configuration = new DirectoryInfo(AppContext.BaseDirectory).Parent!.Name;
